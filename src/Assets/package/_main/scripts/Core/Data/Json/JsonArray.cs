@@ -1,0 +1,43 @@
+using UnityEngine;
+using System;
+
+namespace Oblarel.Triangle.Data.Json
+{
+	/// <summary>
+	/// JavaScript json 라이브러리에서 사용하는 배열 구조를 데이터로 바꾸기 위해 Json utility가 이용하는 클래스
+	/// JsonUtility.FromJson(string).ToArray()의 형태로 사용하기를 추천합니다
+	/// </summary>
+	[Serializable]
+	public class JsonArray<T>
+	{
+		#region Members
+		[SerializeField]
+		private T[] _array;
+		#endregion
+
+		#region Properties
+		public T this[int _index]
+		{
+			get
+			{
+				return _array[_index];
+			}
+		}
+
+		public int Length
+		{
+			get
+			{
+				return _array.Length;
+			}
+		}
+		#endregion
+
+		#region Methods
+		public T[] ToArray()
+		{
+			return _array;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Custom : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Oblarel.Triangle
+{
+    public interface IView
+    {
+        void Close();
+        void Dispose();
+    }
+}
