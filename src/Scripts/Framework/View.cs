@@ -7,6 +7,9 @@ namespace Oblarel.Triangle
     public class View : MonoBehaviour, IView
     {
         protected Dictionary<string, Component> pq;
+        protected Dictionary<string, Component> components { get { return pq; } set { pq = value; } }
+        protected Dictionary<string, Component> _components { get { return pq; } set { pq = value; } }
+        protected Dictionary<string, Component> elements { get { return pq; } set { pq = value; } }
 
         public virtual void Close()
         {

@@ -7,6 +7,8 @@ namespace Oblarel.Triangle.Models
     [System.Serializable]
     public class CustomComponent
     {
+        public enum Type { None = -1, Illustration, Dot, UserInterface, BGM, SFX }
+
         public CustomComponent()
         {
 

@@ -6,6 +6,7 @@ using B2Engine;
 using SimpleJSON;
 using Oblarel.Triangle.Gameplay;
 using Oblarel.Triangle.Data.Json;
+using Oblarel.Triangle.Models;
 
 namespace Oblarel.Triangle
 {

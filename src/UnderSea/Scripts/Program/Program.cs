@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using Oblarel.Triangle;
+using Oblarel.Triangle.Capture;
+using Oblarel.Triangle.General.UI;
+
+/// <summary>
+/// 程式進入點：第一個場景的根物件，負責啟動、站點切換與重新啟動。
+/// </summary>
+public class Program : ViewBackup
+{
+    public static string version = "3.0.1";
+    public static Program Instance { get; private set; }
+    public static GameObject Stage;
+
+    public Dictionary<string, MonoBehaviour> elements;
+    public Cameraman cameraman;
+    private Dictionary<RenderMode, Canvas> _canvases;
+
+    private static readonly string[] Clips = {
+        "BGM.Title", "BGM.Home",
+        "SFX.Click", "SFX.Confirm", "SFX.Cancel", "SFX.Pop", "SFX.PopupExpand", "SFX.PopupCollapse",
+        "SFX.CatchUp_01", "SFX.CatchUp_02", "SFX.GameStart", "SFX.Prestige", "SFX.Incorrect"
+    };
+
+    protected override void Awake()
+    {
+        base.Awake();
+        Instance = this;
+        elements = new Dictionary<string, MonoBehaviour>();
+
+        cameraman = new GameObject("Cameraman").AddComponent<Cameraman>();
+        cameraman.Initialize();
+
+        _canvases = new Dictionary<RenderMode, Canvas>();
+        foreach (var mode in new[] { RenderMode.ScreenSpaceCamera, RenderMode.ScreenSpaceOverlay })
+        {
+            var canvas = new GameObject(string.Format("Canvas ({0})", mode)).AddComponent<Canvas>();
+            canvas.renderMode = mode;
+            canvas.worldCamera = cameraman.camera;
+            _canvases.Add(mode, canvas);
+        }
+    }
+
+    private void Start()
+    {
+        Preferences.Instance.LoadFromOldVersion();
+        Preferences.Instance.Load();
+
+        AudioPlayer.Mixer = Resources.Load<AudioMixer>("Audio/Mixer");
+        foreach (var key in Clips)
+        {
+            if (!AudioPlayer.Contains(key))
+                AudioPlayer.Insert(key, Resources.Load<AudioClip>("Audio/" + key), key.Substring(0, 3), true);
+        }
+
+        Launch();
+    }
+
+    /// <summary>
+    /// 首次遊玩先選擇語系，之後都從開場畫面開始。
+    /// </summary>
+    private void Launch()
+    {
+        if (!PlayerPrefs.HasKey("IsFirstPlay"))
+        {
+            AddChild<LanguageSelection>(Resources.Load("Layouts/General/languageSelection")).Initialize();
+            return;
+        }
+        AddChild<Splash>(Resources.Load("Layouts/General/splash")).Initialize();
+    }
+
+    public static Canvas GetCanvas()
+    {
+        return GetCanvas(RenderMode.ScreenSpaceCamera);
+    }
+
+    public static Canvas GetCanvas(RenderMode renderMode)
+    {
+        return Instance._canvases[renderMode];
+    }
+
+    /// <summary>
+    /// 切換站點：清除目前的畫面，建立新站點。
+    /// </summary>
+    public static void Redirect(Site site)
+    {
+        Debug.LogFormat("[Program] Redirect: {0}", site);
+        Instance.Clear();
+    }
+
+    /// <summary>
+    /// 放棄目前進度，重新啟動。
+    /// </summary>
+    public void Restart()
+    {
+        Debug.Log("[Program] Restart");
+        Clear();
+        Launch();
+    }
+
+    private void Clear()
+    {
+        Clear(transform);
+        foreach (var canvas in _canvases.Values)
+            Clear(canvas.transform);
+        children.Clear();
+        elements.Clear();
+    }
+
+    private static void Clear(Transform parent)
+    {
+        for (var i = 0; i < parent.childCount; i++)
+            Destroy(parent.GetChild(i).gameObject);
+    }
+}
