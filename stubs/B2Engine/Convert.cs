@@ -1,5 +1,5 @@
 // Stand-in for B2Engine's Convert (Vector3/Color32 from their text forms, numbers with SI prefixes),
-// Geometry (triangle area and centroid), Lottery<T> (weighted draw) and Randomizer (independent chances).
+// Geometry (triangle area and centroid), Lottery<T> (weighted draw) and Randomizer (one roll, a chance per value).
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -10,14 +10,14 @@ namespace B2Engine
     {
         static readonly char[] Separators = { '(', ')', ',', ' ' };
 
-        static float[] Numbers(string s, string skip) => System.Array.ConvertAll(
-            (s ?? "").Replace(skip, "").Split(Separators, System.StringSplitOptions.RemoveEmptyEntries),
+        static float[] Numbers(string s) => System.Array.ConvertAll(
+            (s ?? "").Split(Separators, System.StringSplitOptions.RemoveEmptyEntries),
             x => float.Parse(x, CultureInfo.InvariantCulture));
 
         // "(x, y, z)" as Vector3.ToString writes it; "(x, y)" gives z = 0; empty gives zero
         public static Vector3 ToVector3(string s)
         {
-            var n = Numbers(s, "");
+            var n = Numbers(s);
             return n.Length == 0 ? Vector3.zero : new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
         }
 
@@ -31,7 +31,7 @@ namespace B2Engine
                 if (s.Length == 7) v = v << 8 | 0xFF;
                 return new Color32((byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v);
             }
-            var n = Numbers(s, "RGBA");
+            var n = Numbers(s.Replace("RGBA", ""));
             return n.Length == 0 ? new Color32(255, 255, 255, 255) : new Color32((byte)n[0], (byte)n[1], (byte)n[2], (byte)(n.Length > 3 ? n[3] : 255));
         }
 

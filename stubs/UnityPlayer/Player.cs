@@ -158,6 +158,7 @@ namespace UnityPlayer
             });
         }
 
+        // Active objects in tree order, leaving out what a fully transparent canvas group hides.
         private static IEnumerable<GameObject> Active()
         {
             var stack = new Stack<Transform>(Engine.Roots.Where(o => o.activeSelf).Select(o => o.transform).Reverse());
@@ -166,7 +167,7 @@ namespace UnityPlayer
                 var t = stack.Pop();
                 yield return t.gameObject;
                 for (var i = t.childCount - 1; i >= 0; i--)
-                    if (t.GetChild(i).gameObject.activeSelf)
+                    if (t.GetChild(i).gameObject.activeSelf && !t.GetChild(i).GetComponents<CanvasGroup>().Any(g => g.alpha <= 0f))
                         stack.Push(t.GetChild(i));
             }
         }

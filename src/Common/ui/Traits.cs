@@ -10,6 +10,7 @@ using Oblarel.Triangle.Common.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
+using Trait = Oblarel.Triangle.Models.Trait;
 
 namespace Oblarel.Triangle.General.UI
 {

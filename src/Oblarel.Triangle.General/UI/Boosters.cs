@@ -6,6 +6,7 @@ namespace Oblarel.Triangle.General.UI
     using UnityEngine.UI;
 
 	using Oblarel.Triangle.Common.UI;
+	using Oblarel.Triangle.Models;
 
 	public class Boosters : ViewBackup
 	{

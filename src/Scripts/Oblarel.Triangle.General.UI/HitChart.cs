@@ -1,4 +1,5 @@
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using System;

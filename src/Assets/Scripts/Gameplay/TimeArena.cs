@@ -14,6 +14,9 @@ using UnityEvent = UnityEngine.Events.UnityEvent;
 using UnityAction = UnityEngine.Events.UnityAction;
 using Image = UnityEngine.UI.Image;
 using Random = UnityEngine.Random;
+using Booster = Oblarel.Triangle.Models.Booster;
+using Trait = Oblarel.Triangle.Models.Trait;
+using Convert = System.Convert;
 
 namespace Oblarel.Triangle.Gameplay
 {

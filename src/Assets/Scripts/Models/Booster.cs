@@ -12,7 +12,9 @@ namespace Oblarel.Triangle.Models
             None = -1,
 			Sandglass,
 			Killer,
-            Wild
+            Wild,
+            ExtraStep,
+            Undo
         }
 
         [SerializeField] int _type;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Oblarel.Triangle.Data.Json;
+using KeyValuePair = Oblarel.Triangle.Data.Json.KeyValuePair;
 using UnityEngine;
 
 namespace Oblarel.Triangle.Models

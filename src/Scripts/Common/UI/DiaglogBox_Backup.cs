@@ -3,6 +3,7 @@ using Oblarel.Triangle.Models;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.UI;
 using System;
 

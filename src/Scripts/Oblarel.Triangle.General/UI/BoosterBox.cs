@@ -2,6 +2,7 @@ namespace Oblarel.Triangle.General.UI
 {
     using UnityEngine;
     using UnityEngine.UI;
+    using Oblarel.Triangle.Models;
 
 	public class BoosterBox : ItemBox
 	{

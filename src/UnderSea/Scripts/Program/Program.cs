@@ -3,7 +3,9 @@ using UnityEngine;
 using UnityEngine.Audio;
 using Oblarel.Triangle;
 using Oblarel.Triangle.Capture;
+using Oblarel.Triangle.Gameplay;
 using Oblarel.Triangle.General.UI;
+using Oblarel.Triangle.Net;
 
 /// <summary>
 /// 程式進入點：第一個場景的根物件，負責啟動、站點切換與重新啟動。
@@ -13,6 +15,7 @@ public class Program : ViewBackup
     public static string version = "3.0.1";
     public static Program Instance { get; private set; }
     public static GameObject Stage;
+    public static BaseArena Arena;
 
     public Dictionary<string, MonoBehaviour> elements;
     public Cameraman cameraman;
@@ -43,17 +46,32 @@ public class Program : ViewBackup
         }
     }
 
+    /// <summary>
+    /// 程式啟動時只做一次：音效與各項服務。
+    /// </summary>
     private void Start()
     {
-        Preferences.Instance.LoadFromOldVersion();
-        Preferences.Instance.Load();
-
         AudioPlayer.Mixer = Resources.Load<AudioMixer>("Audio/Mixer");
         foreach (var key in Clips)
-        {
-            if (!AudioPlayer.Contains(key))
-                AudioPlayer.Insert(key, Resources.Load<AudioClip>("Audio/" + key), key.Substring(0, 3), true);
-        }
+            AudioPlayer.Insert(key, Resources.Load<AudioClip>("Audio/" + key), key.Substring(0, 3), true);
+
+        Bank.Initialize();
+        PII.Initialize();
+        Customization.Initialize();
+        AdMob.Instance.Initialize();
+
+        Boot();
+    }
+
+    /// <summary>
+    /// 每次啟動 (含重新啟動)：讀取帳號與設定，再進入第一個畫面。
+    /// </summary>
+    private void Boot()
+    {
+        WebClient.Instance.Initialize();
+        Preferences.Instance.LoadFromOldVersion();
+        Preferences.Instance.Load();
+        PlayerPrefs.SetInt("NoticeBoard.DontShowUntilQuit", 0);
 
         Launch();
     }
@@ -68,6 +86,7 @@ public class Program : ViewBackup
             AddChild<LanguageSelection>(Resources.Load("Layouts/General/languageSelection")).Initialize();
             return;
         }
+        PlayerPrefs.SetString("AutoRedirect", "Title");
         AddChild<Splash>(Resources.Load("Layouts/General/splash")).Initialize();
     }
 
@@ -88,6 +107,16 @@ public class Program : ViewBackup
     {
         Debug.LogFormat("[Program] Redirect: {0}", site);
         Instance.Clear();
+        switch (site)
+        {
+            case Site.Home:
+                var home = Instance.AddChild<Home>(Resources.Load("Layouts/General/home"));
+                var complex = Instance.AddChild<Complex>(Resources.Load("Layouts/General/complex"));
+                Instance.elements["Home"] = home;
+                Instance.elements["Complex"] = complex;
+                complex.Initialize();
+                break;
+        }
     }
 
     /// <summary>
@@ -97,7 +126,7 @@ public class Program : ViewBackup
     {
         Debug.Log("[Program] Restart");
         Clear();
-        Launch();
+        Boot();
     }
 
     private void Clear()

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using B2Engine;
+using Convert = System.Convert;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Booster = Oblarel.Triangle.Models.Booster;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {

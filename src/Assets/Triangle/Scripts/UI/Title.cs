@@ -7,6 +7,7 @@ using B2Engine;
 using Oblarel.Triangle.Capture;
 using Oblarel.Triangle.Common.UI;
 using Oblarel.Triangle.Net;
+using Trait = Oblarel.Triangle.Models.Trait;
 
 namespace Oblarel.Triangle.General.UI
 {
@@ -174,7 +175,7 @@ namespace Oblarel.Triangle.General.UI
 
         private void OnClearTokenClicked()
         {
-            PlayerPrefs.DeleteKey("UniqueId");
+            PlayerPrefs.DeleteKey("UniqueID");
             PlayerPrefs.DeleteKey("Token");
             PlayerPrefs.DeleteKey("IsDataMigrated");
             PlayerPrefs.DeleteKey("IsRenamed");

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using System.Collections.Generic;
 
 using Oblarel.Triangle.Gameplay.Dynamic;
+using Booster = Oblarel.Triangle.Models.Booster;
 
 namespace Oblarel.Triangle.Gameplay.UI {
 

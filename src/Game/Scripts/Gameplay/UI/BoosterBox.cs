@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections;
 using B2Engine;
+using Oblarel.Triangle.Models;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {

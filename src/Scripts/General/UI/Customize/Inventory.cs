@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.UI;
 using B2Engine;
 using Oblarel.Triangle.General;

@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using B2Engine;
 using Oblarel.Triangle.Common.UI;
 using Oblarel.Triangle.General;
+using CustomComponent = Oblarel.Triangle.Models.CustomComponent;
 
 namespace Oblarel.Triangle.General.UI.Customize
 {

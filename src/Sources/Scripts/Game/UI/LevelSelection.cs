@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.UI;
 using B2Engine;
 using B2Engine.UI;

@@ -204,7 +204,7 @@ namespace Oblarel.Triangle.General.UI
 			{
 				switch(model.Reward.type)
 				{
-					case Models.Reward.Type.Point:
+					case Models.Reward.Type.TrianglePoint:
 						Bank.Deposit(Currency.TrianglePoint, model.Reward.quantity);
 						break;
 				}

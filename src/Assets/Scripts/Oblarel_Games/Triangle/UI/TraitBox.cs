@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using B2Engine;
+using Oblarel.Triangle.Models;
 
 namespace Oblarel.Triangle.General.UI
 {

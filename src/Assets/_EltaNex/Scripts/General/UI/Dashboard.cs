@@ -8,6 +8,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
+using Convert = System.Convert;
 
 namespace Oblarel.Triangle.General.UI
 {

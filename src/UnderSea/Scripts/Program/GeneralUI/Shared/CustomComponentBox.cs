@@ -1,5 +1,6 @@
 using B2Engine;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System;

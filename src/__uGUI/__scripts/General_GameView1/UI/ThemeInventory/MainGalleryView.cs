@@ -7,11 +7,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Oblarel.Triangle.General.UI.ThemeGallery
 {
+  using Theme = Oblarel.Triangle.Models.Theme;
   public class MainGalleryView : ViewBackup
   {
     private Dictionary<string, Component> _components;

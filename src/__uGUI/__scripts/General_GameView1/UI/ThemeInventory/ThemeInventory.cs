@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Transform = UnityEngine.Transform;
 using UnityEngine.UI;
 
 namespace Oblarel.Triangle.General.UI.ThemeGallery

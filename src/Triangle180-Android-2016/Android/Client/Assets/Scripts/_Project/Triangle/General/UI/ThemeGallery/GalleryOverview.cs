@@ -15,6 +15,7 @@ using HtmlAgilityPack;
 
 namespace Oblarel.Triangle.General.UI.ThemeGallery
 {
+	using Theme = Oblarel.Triangle.Models.Theme;
 	public class GalleryOverview : ViewBackup
 	{
 		public MainGalleryView mainView {
@@ -333,7 +334,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 			var customComponentOrigin = (_components["CustomComponents@ScrollRect"] as ScrollRect).content;
 
 			foreach (var theme in this.themes) {
-				for (int i = 0; i < theme.components.Length; ++i) {
+				for (int i = 0; i < theme.components.Count; ++i) {
 					var ccModel = theme.components[i];
 					var ccType = (CustomComponent.Type)ccModel.type;
 					var ccId = ccModel.id;

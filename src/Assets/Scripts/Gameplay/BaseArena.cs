@@ -1,0 +1,503 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using B2Engine;
+using SimpleJSON;
+using Oblarel.Triangle.Capture;
+using Oblarel.Triangle.Gameplay.Dynamic;
+using Oblarel.Triangle.Gameplay.UI;
+using Oblarel.Triangle.Net;
+
+namespace Oblarel.Triangle.Gameplay
+{
+	/// <summary>
+	/// 遊戲場的基底：棋盤上的點、連線成三角形、吞噬與消除、連擊與加成，以及一局的流程。
+	/// </summary>
+	public abstract class BaseArena : MonoBehaviour
+	{
+		public enum State
+		{
+			None,
+			Playing,
+			Paused,
+			Over
+		}
+
+		public Program program;
+		public Cameraman cameraman;
+		public BaseControl control;
+		public Operation operation;
+
+		public int width;
+		public int height;
+
+		public int score;
+		public int numOfTriangles;
+		public int bestScore;
+		public int trianglePoint;
+
+		// 連線中的顏色 (百搭點不決定顏色)
+		public Dot.Code lastCode = Dot.Code.None;
+
+		public List<Dot> dots;
+		public Dictionary<string, ParticleSystem> particles;
+
+		protected State _state;
+		protected BaseView _view;
+		protected List<Dot> _connection;
+		protected Streak _bonus;
+		protected Streak _combo;
+		protected Action onActivated;
+		protected Texture2D _thumbnail;
+
+		private State _lastState;
+		private Transform _tether;
+		private Image _watermark;
+
+		public BaseView View
+		{
+			get { return _view; }
+		}
+
+		public Streak Bonus
+		{
+			get { return _bonus; }
+		}
+
+		public Streak Combo
+		{
+			get { return _combo; }
+		}
+
+		public bool IsPlaying
+		{
+			get { return _state == State.Playing; }
+		}
+
+		protected virtual void Awake()
+		{
+			program = Program.Instance;
+			cameraman = program.cameraman;
+
+			dots = new List<Dot>();
+			_connection = new List<Dot>();
+
+			// Bonus: 每吞下一個加成點，分數再乘二
+			_bonus = new Streak(5.0f);
+			_bonus.onBegin += delegate
+			{
+				Customization.Situation = Situation.Bonus;
+				Reform();
+				_view.bonusBox.Show();
+				_view.particles["SpeedLine"].Play();
+			};
+			_bonus.onBreak += delegate
+			{
+				Customization.Situation = Situation.Default;
+				Reform();
+				_view.bonusBox.Hide();
+				_view.particles["SpeedLine"].Stop();
+			};
+
+			// Combo: 時限內接著完成的三角形
+			_combo = new Streak(3.0f);
+			_combo.onBreak += delegate
+			{
+				_view.comboBox.SetCounter(0);
+			};
+
+			particles = new Dictionary<string, ParticleSystem>();
+			GameObject _explosion = Instantiate(Resources.Load("ParticleSystems/explosion")) as GameObject;
+			_explosion.transform.SetParent(transform, false);
+			particles.Add("Explosion", _explosion.GetComponent<ParticleSystem>());
+
+			_tether = (Instantiate(Resources.Load("Predefined/Tether")) as GameObject).transform;
+			_tether.SetParent(transform, false);
+			_tether.gameObject.SetActive(false);
+		}
+
+		public virtual void Initialize()
+		{
+			Models.BaseLevelDesign _design = LevelDb.Find(PlayerPrefs.GetString("Level.Code")).Design;
+			width = _design.Width;
+			height = _design.Height;
+
+			// 預設距離剛好看到整個棋盤，可拉近或拉遠一半
+			Camera _camera = cameraman.camera;
+			float _distance = Mathf.Max(height, width / _camera.aspect) / (2.0f * Mathf.Tan(_camera.fieldOfView * 0.5f * Mathf.Deg2Rad));
+			cameraman.bounds = new Bounds(new Vector3(width / 2.0f, height / 2.0f, -_distance), new Vector3(width, height, _distance));
+
+			switch (Preferences.Instance.controlMode)
+			{
+				case ControlMode.B:
+					control = new StandaloneControlB();
+					break;
+				default:
+					control = new StandaloneControl();
+					break;
+			}
+			control.Initialize(this);
+
+			_bonus.duration = 5.0f + Mathf.Max(0.0f, Preferences.Instance.GetTraitLevel(Models.Trait.Type.BonusDuration)) * 0.5f;
+
+			// 開局的體力 (重玩時由呼叫者另外扣)
+			PII.Stamina -= 1 + PlayerPrefs.GetInt("Gameplay.Difficulty");
+			PII.Sync(SyncDirection.UploadOnly);
+		}
+
+		public void Reset()
+		{
+			StartCoroutine(DoReset());
+		}
+
+		protected virtual IEnumerator DoReset()
+		{
+			Release();
+			operation = Operation.None;
+			yield break;
+		}
+
+		public virtual void Begin()
+		{
+			_state = State.Playing;
+			AudioPlayer.Play("SFX.GameStart");
+		}
+
+		public virtual void Pause()
+		{
+			_lastState = _state;
+			_state = State.Paused;
+
+			Release();
+			operation = Operation.None;
+		}
+
+		public virtual void Resume()
+		{
+			_state = _lastState;
+		}
+
+		public virtual void GameOver()
+		{
+			_state = State.Over;
+
+			Release();
+			operation = Operation.None;
+
+			Bonus.Break();
+			Combo.Break();
+		}
+
+		public void Retry()
+		{
+			StopAllCoroutines();
+			Reset();
+		}
+
+		/// <summary>
+		/// 記錄這一局：最佳分數與三角形總數 (本機與伺服器)、挑戰的計數。
+		/// </summary>
+		protected void Payoff()
+		{
+			Preferences _preferences = Preferences.Instance;
+
+			if (score > _preferences.bestScore)
+				_preferences.bestScore = score;
+			_preferences.numOfTriangles += numOfTriangles;
+
+			JSONClass _json = new JSONClass();
+			_json.Add("point", new JSONData(score));
+			_json.Add("numOfTriangles", new JSONData(_preferences.numOfTriangles));
+			WebClient.Instance.UpdateAccount(System.Text.Encoding.UTF8.GetBytes(_json.ToString()), null, null);
+
+			Scorekeeper.Sync(SyncDirection.UploadOnly);
+		}
+
+		protected virtual void Settlement()
+		{
+			Bank.Deposit(Currency.TrianglePoint, trianglePoint);
+			Bank.Sync(SyncDirection.UploadOnly);
+		}
+
+		protected virtual void Announce()
+		{
+		}
+
+		private void Update()
+		{
+			if (!IsPlaying)
+				return;
+
+			control.Update();
+
+			_combo.Elapse(Time.deltaTime);
+			_bonus.Elapse(Time.deltaTime);
+
+			_view.comboBox.SetTimer(_combo.Ratio);
+			if (_bonus.count > 0)
+				_view.bonusBox.SetTimer(_bonus.Ratio);
+		}
+
+		protected virtual void FixedUpdate()
+		{
+		}
+
+		// Input
+
+		private Vector3 ScreenToBoard(Vector3 _screenPoint)
+		{
+			Camera _camera = cameraman.camera;
+			_screenPoint.z = -_camera.transform.position.z;
+
+			Vector3 _point = _camera.ScreenToWorldPoint(_screenPoint);
+			_point.z = 0.0f;
+
+			return _point;
+		}
+
+		private Dot Pick()
+		{
+			Vector3 _point = ScreenToBoard(control.inputPosition);
+			float _radius = Room.width / 2.0f * Preferences.Instance.dotSizeRatio;
+
+			Dot _found = null;
+			foreach (Dot _d in dots)
+			{
+				float _distance = Vector3.Distance(_d.transform.position, _point);
+				if (_d.IsReusable || _distance > _radius)
+					continue;
+
+				_radius = _distance;
+				_found = _d;
+			}
+
+			return _found;
+		}
+
+		public void Scan()
+		{
+			Dot _dot = Pick();
+			if (!IsEligible(_dot))
+				return;
+
+			operation = Operation.Link;
+			CatchUp(_dot);
+		}
+
+		public void Grab()
+		{
+			Dot _dot = Pick();
+			if (!IsEligible(_dot))
+			{
+				operation = Operation.Gesture;
+				return;
+			}
+
+			operation = Operation.Link;
+			CatchUp(_dot);
+		}
+
+		public void Hook()
+		{
+			if (_connection.Count == 0)
+				return;
+
+			Vector3 _from = _connection[_connection.Count - 1].transform.position;
+			Vector3 _to = ScreenToBoard(control.inputPosition);
+			Vector3 _delta = _to - _from;
+
+			_tether.gameObject.SetActive(true);
+			_tether.position = (_from + _to) / 2.0f;
+			_tether.localScale = new Vector3(_delta.magnitude, 0.1f, 1.0f);
+			_tether.localEulerAngles = new Vector3(0.0f, 0.0f, (float)System.Math.Atan2(_delta.y, _delta.x) * Mathf.Rad2Deg);
+		}
+
+		public void Release()
+		{
+			foreach (Dot _d in _connection)
+				_d.Unlink();
+
+			_connection.Clear();
+			lastCode = Dot.Code.None;
+
+			_tether.gameObject.SetActive(false);
+		}
+
+		// Rules
+
+		protected virtual bool IsEligible(Dot _dot)
+		{
+			return _dot != null && _dot.IsLinkable;
+		}
+
+		protected virtual void CatchUp(Dot _dot)
+		{
+			// 顏色不同就放掉整條連線
+			if (lastCode != Dot.Code.None && _dot.code != Dot.Code.Wild && _dot.code != lastCode)
+			{
+				AudioPlayer.Play("SFX.Incorrect");
+				Release();
+				operation = Operation.None;
+				return;
+			}
+
+			if (_dot.code != Dot.Code.Wild)
+				lastCode = _dot.code;
+
+			_dot.Link();
+			_connection.Add(_dot);
+
+			if (_connection.Count < 3)
+				AudioPlayer.Play(string.Format("SFX.CatchUp_{0}", _connection.Count.ToString("00")));
+			else
+				WindUp();
+		}
+
+		/// <summary>
+		/// 三角形完成：計分、吞下裡面的點、消除三個角，再放掉連線。
+		/// </summary>
+		protected void WindUp()
+		{
+			Vector3 _a = _connection[0].transform.position;
+			Vector3 _b = _connection[1].transform.position;
+			Vector3 _c = _connection[2].transform.position;
+			Vector3 _centroid = Geometry.GetTriangleCentroid(_a, _b, _c);
+
+			OnWindUp();
+			numOfTriangles++;
+
+			Dot _murderer = _connection.Find(delegate(Dot _d) { return _d.code != Dot.Code.Wild; }) ?? _connection[0];
+
+			List<Dot> _victims = dots.FindAll(delegate(Dot _d)
+			{
+				return _d.IsSwallowable && !_connection.Contains(_d) && IsInside(_a, _b, _c, _d.transform.position);
+			});
+
+			int _bonuses = 0;
+			foreach (Dot _victim in _victims)
+			{
+				// 可能已被殺手點引爆
+				if (!_victim.IsSwallowable)
+					continue;
+
+				if (_victim.code == Dot.Code.Bonus)
+					_bonuses++;
+
+				SwallowUp(_murderer, _victim, Vector3.Distance(_centroid, _victim.transform.position) / 10.0f);
+			}
+
+			foreach (Dot _corner in _connection)
+				OnWipeOut(_corner);
+
+			// 連擊與加成從下一個三角形起算 (這一個的每一分都一樣)
+			_combo.Extend();
+			_view.comboBox.SetCounter(_combo.count);
+
+			for (; _bonuses > 0; _bonuses--)
+				_bonus.Extend();
+
+			Release();
+			operation = Operation.None;
+		}
+
+		// p 是否在三角形內部 (不含邊上)
+		private static bool IsInside(Vector3 a, Vector3 b, Vector3 c, Vector3 p)
+		{
+			float ab = (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x);
+			float bc = (c.x - b.x) * (p.y - b.y) - (c.y - b.y) * (p.x - b.x);
+			float ca = (a.x - c.x) * (p.y - c.y) - (a.y - c.y) * (p.x - c.x);
+			return (ab > 0.0f && bc > 0.0f && ca > 0.0f) || (ab < 0.0f && bc < 0.0f && ca < 0.0f);
+		}
+
+		protected virtual void OnWindUp()
+		{
+		}
+
+		protected virtual void OnWipeOut(Dot _dot)
+		{
+			_dot.Eliminate();
+		}
+
+		protected void SwallowUp(Dot _murderer, Dot _victim, float _delay)
+		{
+			_victim.Doom();
+			StartCoroutine(DoSwallowUp(_murderer, _victim, _delay));
+		}
+
+		protected virtual IEnumerator DoSwallowUp(Dot _murderer, Dot _victim, float _delay)
+		{
+			yield return new WaitForSeconds(_delay);
+			_victim.Eliminate();
+		}
+
+		protected void BlowUp(Dot _dot, float _delay)
+		{
+			_dot.Doom();
+			StartCoroutine(DoBlowUp(_dot, _delay));
+		}
+
+		protected virtual IEnumerator DoBlowUp(Dot _dot, float _delay)
+		{
+			yield return new WaitForSeconds(_delay);
+			_dot.Eliminate();
+		}
+
+		protected Dot CreateDot(string _id, Dot.Code _code, Vector3 _position)
+		{
+			GameObject _object = Instantiate(Resources.Load("Predefined/Dot")) as GameObject;
+			_object.transform.SetParent(transform, false);
+			_object.transform.position = _position;
+
+			Dot _dot = _object.AddComponent<Dot>();
+			_dot.id = _id;
+			_dot.code = _code;
+			_dot.Reform();
+
+			return _dot;
+		}
+
+		// View
+
+		/// <summary>
+		/// 在畫面底層淡入一張大圖，duration 秒後淡出。
+		/// </summary>
+		protected void Watermark(Sprite _sprite, Color _color, Tone _tone, float _duration)
+		{
+			if (_watermark == null)
+			{
+				GameObject _object = new GameObject("Watermark");
+				_object.transform.SetParent(_view.transform, false);
+				_object.transform.SetAsFirstSibling();
+
+				RectTransform _rect = _object.AddComponent<RectTransform>();
+				_rect.SetAnchor(Anchor.FULL);
+				_rect.SetMargin(0.0f, 0.0f, 0.0f, 0.0f);
+
+				_watermark = _object.AddComponent<Image>();
+				_watermark.material = ResourceManager.Instance.GetOrInsert<Material>("UI.Watermark@Material", Instantiate(Resources.Load("Materials/Sprites-Default")));
+				_watermark.material.renderQueue = RenderQueue.Get("UI.Watermark");
+			}
+
+			_watermark.sprite = _sprite;
+			_watermark.color = _color;
+			_watermark.CrossFadeAlpha(_tone == Tone.Intense ? 0.5f : 0.2f, 0.0f, false);
+
+			StopCoroutine("FadeWatermark");
+			StartCoroutine("FadeWatermark", _duration);
+		}
+
+		private IEnumerator FadeWatermark(float _duration)
+		{
+			yield return new WaitForSeconds(_duration);
+			_watermark.CrossFadeAlpha(0.0f, 0.5f, false);
+		}
+
+		public virtual void Reform()
+		{
+			foreach (Dot _d in dots)
+				_d.Reform();
+		}
+	}
+}

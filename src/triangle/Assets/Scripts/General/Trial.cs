@@ -1,0 +1,22 @@
+// The game's Trial: the kinds of trial (achievement) a point is kept for, and the states a trial goes through.
+namespace Oblarel.Triangle
+{
+    public class Trial
+    {
+        public enum Type
+        {
+            All = -1,
+            Time_Killer,
+            Time_Prestige,
+            Time_Sandglass,
+            Time_Wild
+        }
+
+        public enum Status
+        {
+            Enabled,
+            Accomplished,
+            Rewarded
+        }
+    }
+}
