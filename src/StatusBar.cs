@@ -142,6 +142,7 @@ namespace Oblarel.Triangle.General.UI
 			}
 			else
 			{
+				_countdown.Stop();
 				RecoveryTime = -1;
 			}
 

@@ -40,7 +40,7 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedTitle { get; internal set; }
-        public string localizedPriceString => "";
+        public string localizedPriceString => "$0.99";   // no store catalog here: one placeholder price for every product
     }
 
     public class Product

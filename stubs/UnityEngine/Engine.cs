@@ -26,6 +26,7 @@ namespace UnityEngine
 
         public static void Step()
         {
+            Bury();   // what the host did between frames (a tap) belongs to the last frame: its Destroy is done before the next
             Time.Advance();
             Input.Begin();
             inFrame = true;
@@ -54,13 +55,18 @@ namespace UnityEngine
                 Each("LateUpdate");
                 inEof = true;
                 Resume(true);
-                for (List<(Object obj, double due)> now; (now = doomed.FindAll(d => d.due <= Time.t + 1e-6)).Count > 0;)
-                {
-                    doomed.RemoveAll(d => d.due <= Time.t + 1e-6);
-                    foreach (var d in now) DestroyNow(d.obj);
-                }
+                Bury();
             }
             finally { inFrame = inEof = false; Input.End(); }
+        }
+
+        static void Bury()
+        {
+            for (List<(Object obj, double due)> now; (now = doomed.FindAll(d => d.due <= Time.t + 1e-6)).Count > 0;)
+            {
+                doomed.RemoveAll(d => d.due <= Time.t + 1e-6);
+                foreach (var d in now) DestroyNow(d.obj);
+            }
         }
 
         public static void Reset()

@@ -59,6 +59,8 @@ namespace UnityEngine
             if (was != activeInHierarchy) Engine.Activate(this, value);
         }
 
+        // A primitive shape (Cube, Sphere...): here only a named object with a renderer.
+        public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<Renderer>(); return g; }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {

@@ -37,7 +37,8 @@ namespace UnityEngine
             return o;
         }
 
-        // A prefab: an inactive-in-scene template made from a layout; `<path>.layout` lists "Child/Path: Type Type" lines.
+        // A prefab: an inactive-in-scene template made from a layout; `<path>.layout` lists "Child/Path: Type Type" lines
+        // ("!Child/Path" for an object that starts inactive, such as a template the code clones and activates).
         static GameObject Template(string path, string name)
         {
             var g = new GameObject(name, true) { layout = true };
@@ -49,7 +50,10 @@ namespace UnityEngine
                     if (line.Length == 0 || line[0] == '#') continue;
                     int i = line.IndexOf(':');
                     var p = (i < 0 ? line : line.Substring(0, i)).Trim();
+                    bool off = p.StartsWith("!");
+                    if (off) p = p.Substring(1);
                     var go = p.Length == 0 || p == "." ? g : g.tr.Find(p).gameObject;
+                    if (off) go.self = false;
                     if (i >= 0)
                         foreach (var n in line.Substring(i + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries))
                         {

@@ -70,7 +70,7 @@ namespace UnityPlayer
             }
         }
 
-        // Every active text, button, toggle, image and input field, one a line, by path.
+        // Every active text, button, toggle, image and input field, one a line, by path; and where a rendered object is on screen.
         public static string Show()
         {
             var output = new StringBuilder();
@@ -87,6 +87,15 @@ namespace UnityPlayer
                     output.AppendLine(string.Format("{0}  [image]", path));
                 foreach (var field in o.GetComponents<InputField>())
                     output.AppendLine(string.Format("{0}  [input \"{1}\"]", path, field.text));
+                if (Camera.main != null && o.GetComponents<Renderer>().Any(r => !(r is ParticleSystemRenderer)))
+                {
+                    var p = Camera.main.WorldToViewportPoint(o.transform.position);
+                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  @ {1:0},{2:0}", path, p.x * Screen.width, p.y * Screen.height));
+                }
+                foreach (var dropdown in o.GetComponents<Dropdown>())
+                    output.AppendLine(string.Format("{0}  [dropdown {1}]", path, dropdown.value));
+                foreach (var slider in o.GetComponents<Slider>())
+                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0}  [slider {1}]", path, slider.value));
             }
             return output.ToString().TrimEnd();
         }
@@ -111,20 +120,33 @@ namespace UnityPlayer
             return "";
         }
 
+        // Text into an input field (a read-only one is only selected and left); an option's index into a dropdown,
+        // a value into a slider.
         private static string Type(string path, string text)
         {
-            var field = Find(path)?.GetComponents<InputField>().FirstOrDefault();
-            if (field == null)
+            var target = Find(path)?.GetComponents<Selectable>().FirstOrDefault(s => s is InputField || s is Dropdown || s is Slider);
+            if (target == null)
                 return "no input field: " + path;
-            if (!Interactable(field))
+            if (!Interactable(target))
                 return "not interactable: " + path;
-            field.text = text;
-            field.onEndEdit.Invoke(field.text);
+            if (target is Dropdown dropdown)
+                dropdown.value = int.Parse(text);
+            else if (target is Slider slider)
+                slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+            else
+            {
+                var field = (InputField)target;
+                if (!field.readOnly)
+                    field.text = text;
+                field.onEndEdit.Invoke(field.text);
+            }
             Engine.Step();
             return "";
         }
 
-        // A pointer held down along the points, a frame each, then released.
+        // A finger pressed on the first point, moved to each next one over a few frames, then lifted.
+        private const int DragFrames = 4;
+
         private static string Drag(string argument)
         {
             var points = new List<Vector3>();
@@ -137,25 +159,29 @@ namespace UnityPlayer
             }
             if (points.Count == 0)
                 return "usage: drag X,Y X,Y ...";
-            foreach (var point in points)
-            {
-                Input.SetPointer(point, true);
-                Engine.Step();
-            }
+            Input.SetPointer(points[0], true);
+            Engine.Step();
+            for (var i = 0; i < points.Count; i++)
+                for (var frame = 1; frame <= (i == 0 ? 1 : DragFrames); frame++)
+                {
+                    Input.SetPointer(Vector3.Lerp(points[Math.Max(i - 1, 0)], points[i], (float)frame / DragFrames), true);
+                    Engine.Step();
+                }
             Input.SetPointer(points[points.Count - 1], false);
             Engine.Step();
             return "";
         }
 
-        // The first active object (in tree order) whose path ends with the given path.
+        // The first active object (in tree order) whose path ends with the given path; "PATH#N" takes the N-th one.
         private static GameObject Find(string path)
         {
-            var wanted = path.Trim('/').Split('/');
-            return Active().FirstOrDefault(o =>
+            var nth = Regex.Match(path, @"#(\d+)$");
+            var wanted = path.Substring(0, path.Length - nth.Length).Trim('/').Split('/');
+            return Active().Where(o =>
             {
                 var names = PathOf(o).Split('/');
                 return names.Length >= wanted.Length && names.Skip(names.Length - wanted.Length).SequenceEqual(wanted);
-            });
+            }).ElementAtOrDefault(nth.Success ? int.Parse(nth.Groups[1].Value) - 1 : 0);
         }
 
         // Active objects in tree order, leaving out what a fully transparent canvas group hides.
@@ -184,7 +210,7 @@ namespace UnityPlayer
         // A selectable takes input when it and every canvas group above it are interactable.
         private static bool Interactable(Selectable selectable)
         {
-            if (!selectable.interactable)
+            if (!selectable.interactable || !selectable.enabled)
                 return false;
             for (var t = selectable.transform; t != null; t = t.parent)
                 foreach (var group in t.GetComponents<CanvasGroup>())

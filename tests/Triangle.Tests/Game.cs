@@ -54,6 +54,16 @@ namespace Triangle.Tests
             Do("wait 5");
         }
 
+        // A returning player's start on the given prefs: the title, then a tap to start; what it shows then.
+        public static string Resume(string prefs)
+        {
+            Start(prefs);
+            Do("wait 8");
+            Do("tap Title/Hitbox");
+            Do("wait 5");
+            return Do("show");
+        }
+
         public static string Do(string command)
         {
             return Player.Execute(command);

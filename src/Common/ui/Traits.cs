@@ -223,6 +223,7 @@ namespace Oblarel.Triangle.General.UI
 				int _level = pair.Value;
 				Preferences.Instance.SetTraitLevel(type, _level);
 			}
+			Snapshot();
 
 			AudioPlayer.Play("SFX.Confirm");
 

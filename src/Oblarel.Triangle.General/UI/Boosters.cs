@@ -222,6 +222,7 @@ namespace Oblarel.Triangle.General.UI
         {
             Bank.Sync(Oblarel.Triangle.Net.SyncDirection.UploadOnly);
             Toolbox.Sync(Oblarel.Triangle.Net.SyncDirection.UploadOnly);
+            this.Snapshot();
 
             AudioPlayer.Play("SFX.Confirm");
         }

@@ -260,7 +260,7 @@ namespace Oblarel.Triangle.Gameplay
 		private Dot Pick()
 		{
 			Vector3 _point = ScreenToBoard(control.inputPosition);
-			float _radius = Room.width / 2.0f * Preferences.Instance.dotSizeRatio;
+			float _radius = Dot.size / 2.0f * Preferences.Instance.dotSizeRatio;
 
 			Dot _found = null;
 			foreach (Dot _d in dots)

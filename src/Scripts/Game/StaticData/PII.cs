@@ -205,7 +205,7 @@ namespace Oblarel.Triangle
 
         public void FromJsonOverwrite(JSONNode node)
         {
-            this._nickname = node["name"].Value;
+            this._nickname = node["nickname"].Value;
             this._stamina = node["stamina"].AsInt;
             this._maxStamina = node["maxStamina"].AsInt;
             if (node["lastUpdateTime"] == null)

@@ -1,11 +1,16 @@
+using System.Collections;
 using System.Collections.Generic;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.Audio;
+using Oblarel;
 using Oblarel.Triangle;
 using Oblarel.Triangle.Capture;
+using Oblarel.Triangle.Data.Json;
 using Oblarel.Triangle.Gameplay;
 using Oblarel.Triangle.General.UI;
 using Oblarel.Triangle.Net;
+using CustomComponent = Oblarel.Triangle.Models.CustomComponent;
 
 /// <summary>
 /// 程式進入點：第一個場景的根物件，負責啟動、站點切換與重新啟動。
@@ -24,7 +29,9 @@ public class Program : ViewBackup
     private static readonly string[] Clips = {
         "BGM.Title", "BGM.Home",
         "SFX.Click", "SFX.Confirm", "SFX.Cancel", "SFX.Pop", "SFX.PopupExpand", "SFX.PopupCollapse",
-        "SFX.CatchUp_01", "SFX.CatchUp_02", "SFX.GameStart", "SFX.Prestige", "SFX.Incorrect"
+        "SFX.CatchUp_01", "SFX.CatchUp_02", "SFX.GameStart", "SFX.Prestige", "SFX.Incorrect",
+        "SFX.Alarm", "SFX.Booster.Activitate", "SFX.Booster.Sandglass", "SFX.Heartbeat", "SFX.Interchange", "SFX.Tick",
+        "SFX.Drip", "SFX.Explosion_01", "SFX.Explosion_02", "SFX.Explosion_03", "SFX.Explosion_04"
     };
 
     protected override void Awake()
@@ -58,9 +65,34 @@ public class Program : ViewBackup
         Bank.Initialize();
         PII.Initialize();
         Customization.Initialize();
+        StartCoroutine(Reskin());
         AdMob.Instance.Initialize();
 
         Boot();
+    }
+
+    /// <summary>
+    /// 主題：登入後 (擁有的組件隨帳號同步) 載入裝備中五個組件的設定 (config 是設定檔的資源路徑)；自訂變更後再執行一次。
+    /// </summary>
+    private IEnumerator Reskin()
+    {
+        while (!WebClient.Instance.IsAuthenticated)
+            yield return null;
+        Customization.Instance.Clear();
+        for (var type = CustomComponent.Type.Illustration; type <= CustomComponent.Type.SFX; type++)
+        {
+            var key = string.Format("Customize.{0}.Config", type);
+            var t = type;
+            Assets.Load<TextAsset>(Preferences.Instance.FindEquippedCustomComponent(type).config, config =>
+            {
+                var json = JsonManager.Instance;
+                if (json.Contains(key))
+                    json.Remove(key);
+                json.Insert(key, JSON.Parse(config.text));
+                Customization.Instance.Reload(t);
+            }, Debug.LogError);
+        }
+        Debug.LogFormat("[Program] Customization ready: {0}", Customization.IsReady);
     }
 
     /// <summary>
@@ -116,7 +148,27 @@ public class Program : ViewBackup
                 Instance.elements["Complex"] = complex;
                 complex.Initialize();
                 break;
+            case Site.Gameplay_TimeAttack:
+                Instance.AddArena<TimeArena>();
+                break;
+            case Site.Gameplay_PuzzleMania:
+                Instance.AddArena<PuzzleArena>();
+                break;
+            case Site.Gameplay_Tutorial:
+                Instance.AddArena<TutorialArena>();
+                break;
         }
+    }
+
+    /// <summary>
+    /// 建立遊戲場，公開為 Arena，並開始遊戲。
+    /// </summary>
+    private void AddArena<T>() where T : BaseArena
+    {
+        var arena = new GameObject(typeof(T).Name).AddComponent<T>();
+        arena.transform.SetParent(transform, false);
+        Arena = arena;
+        arena.Initialize();
     }
 
     /// <summary>

@@ -26,6 +26,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
         public override void Initialize() {
 
             // view:
+            CreateNoumenon();
             Reform();
 
             // termination:

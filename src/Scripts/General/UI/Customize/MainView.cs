@@ -344,7 +344,7 @@ namespace Oblarel.Triangle.General.UI.Customize
                 _loadingBox.SetMessage(string.Empty);
                 _loadingBox.Eliminate();
             }
-            this.OnAlterSucceed(_userData);
+            Net.WebClient.Instance.UpdateAccount(_userData, this.OnAlterSucceed, this.OnAlterErrored);
         }
 
         private void OnAlterSucceed(UserData _userData)
@@ -358,6 +358,7 @@ namespace Oblarel.Triangle.General.UI.Customize
                 Preferences.Instance.EquipCustomComponent(_type, _id);
             }
             Preferences.Instance.Save();
+            this.program.StartCoroutine("Reskin");
 
             AudioPlayer.Play("SFX.Confirm");
             this.Eliminate();

@@ -33,6 +33,7 @@ namespace Oblarel.Triangle.General.UI
             _components.Add("Subject@Text", transform.Find<UnityEngine.UI.Text>("Primary/Content/Subject/Label"));
             _components.Add("Details@Text", transform.Find<UnityEngine.UI.Text>("Primary/Content/Details/Label"));
             FindButtons();
+            scrollRect.onValueChanged.AddListener(OnScrollValueChanged);
         }
 
         void OnScrollValueChanged(Vector2 _value)

@@ -1,0 +1,213 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
+using Oblarel.Triangle;
+using Oblarel.Triangle.Gameplay;
+using Oblarel.Triangle.General.UI.ThemeGallery;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Triangle.Tests
+{
+    // Themes: the equipped skins loaded at start, the gallery, customize and the hit charts, against the server stand-in.
+    public class ThemeTests
+    {
+        const string Ok = "PopupBox/Viewport/Window/Content/Options/Affirmative";
+        static readonly HttpClient Http = new HttpClient();
+
+        // What the gameplay looks up in the skins (GetGraphical/GetTextual callers), by component type.
+        static readonly string[][] Keys = {
+            new[] { "VFX.SpeedLine", "VFX.FocusLine", "VFX.Fragment", "Mastermind" },
+            "Regular_A Regular_B Regular_C Regular_D Regular_E Bonus Killer Wild".Split(' ').Select(c => "Dot." + c).ToArray(),
+            new[] { "BonusBox.Triangle", "ComboBox.Background", "ComboBox.Timer", "ProgressBox.Background", "ProgressBox.Wheel",
+                "ProgressBox.Fill", "Radar.Background", "Infobar.Background", "DescriptionBox.FlashLight", "Booster.Sandglass",
+                "Booster.Killer", "Booster.Wild", "Watermark.One", "Watermark.Two", "Watermark.Three", "Watermark.Four",
+                "Watermark.Five", "Watermark.Sandglass", "Watermark.Killer", "Watermark.Wild" } };
+        static readonly string[] Textuals = { "ComboBox.Text", "ReadyBox.Noumenon", "ReadyBox.Replicate", "Indicator.Text",
+            "DescriptionBox.Text", "Infobar.TimerBox.Time", "Infobar.Scoreboard.Score" };
+
+        static JsonNode Profile()
+        {
+            var url = string.Format("{0}/api/devices/{1}?token={2}", Environment.GetEnvironmentVariable("TRIANGLE_SERVER"),
+                PlayerPrefs.GetString("UniqueID"), PlayerPrefs.GetString("Token"));
+            return JsonNode.Parse(Http.GetStringAsync(url).Result);
+        }
+
+        static string Get(string path)
+        {
+            return Http.GetStringAsync(Environment.GetEnvironmentVariable("TRIANGLE_SERVER") + path).Result;
+        }
+
+        // A new player in the hub (tutorial declined), with the free gift's 250 TP if asked.
+        static void Hub(bool gift = true)
+        {
+            Game.ToHub();
+            Game.Do("tap NoticeBoard/Viewport/Primary/Content/Options/Affirmative");
+            Game.Do("wait 1");
+            Game.Do("tap PopupBox/Viewport/Window/Content/Options/Negative");
+            Game.Do("wait 1");
+            if (!gift) return;
+            Game.Do("tap Dashboard/Gift");
+            Game.Do("wait 1");
+            Game.Do("tap " + Ok);
+            Game.Do("wait 5");
+            Game.Do("tap Canvas (ScreenSpaceOverlay)/" + Ok);
+        }
+
+        // In the gallery: a filter, a component's box, then yes to the purchase.
+        static string Buy(string filter, string id)
+        {
+            Game.Do("tap FilterButtons/" + filter);
+            Game.Do("tap CustomComponentBox[" + id + "]/Hitbox");
+            Game.Do("wait 1");
+            Game.Do("tap " + Ok);
+            Game.Do("wait 2");
+            return Game.Do("show");
+        }
+
+        static void Close()
+        {
+            Game.Do("tap " + Ok);
+            Game.Do("wait 1");
+        }
+
+        [Fact]
+        public void StartLoadsTheEquippedSkinsWithEveryKeyTheGameplayLooksUp()
+        {
+            Hub(false);
+            Assert.True(Customization.IsReady);
+            foreach (var key in Keys.SelectMany(k => k))
+                Assert.NotNull(Customization.GetGraphical(key));
+            foreach (var key in Textuals)
+                Assert.NotNull(Customization.GetTextual(key).font);
+            Assert.Equal("Textures/Gameplay/Classic/Dots/Regular_A", Customization.GetGraphical("Dot.Regular_A").texture.name);
+            Customization.Situation = Situation.Bonus;
+            Assert.NotNull((Customization.GetGraphical("BonusBox.Triangle") as ImageData).sprite);
+        }
+
+        [Fact]
+        public void EverySkinOnSaleHasTheKeysOfItsType()
+        {
+            var themes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "themes.json")));
+            foreach (var c in themes["_array"].AsArray().SelectMany(t => t["components"].AsArray()).Where(c => (int)c["type"] < 3))
+            {
+                var config = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", (string)c["config"] + ".json")));
+                var keys = config["default"]["graphicals"].AsArray().Select(g => (string)g["key"]).ToList();
+                Assert.Empty(Keys[(int)c["type"]].Except(keys));
+                if ((int)c["type"] == 2)
+                    Assert.Empty(Textuals.Except(config["default"]["textuals"].AsArray().Select(g => (string)g["key"])));
+            }
+        }
+
+        [Fact]
+        public void GallerySellsComponentsForTrianglePointsAndMovesOnToCustomize()
+        {
+            Hub();
+            Game.Do("tap Theme/Gallery");
+            Game.Do("wait 3");
+            var show = Game.Do("show");
+            Assert.Contains("CustomComponentBox[ILL000003]/Subject  \"Deep Blue\"", show);
+            Assert.DoesNotContain("CustomComponentBox[DOT000002]", show);
+            var banner = Program.Instance.GetComponentInChildren<GalleryOverview>().transform.Find("Banner").GetComponent<Image>();
+            var first = banner.sprite.name;
+            Game.Do("wait 3");
+            Assert.NotEqual(first, banner.sprite.name);
+
+            show = Buy("ButtonDots", "DOT000002");
+            Assert.Contains("\"Purchase Complete\"", show);
+            Assert.Contains("TrianglePoint/Quantity  \"100\"", show);
+            var profile = Profile();
+            Assert.Equal(100, (int)profile["trianglePoint"]);
+            Assert.Equal("DOT000002", (string)profile["ownedComponents"][0]["_id"]);
+
+            Close();
+            Game.Do("tap CustomComponentBox[DOT000002]/Hitbox");
+            Game.Do("wait 1");
+            Assert.Contains("\"Already Owned\"", Game.Do("show"));
+            Close();
+            Game.Do("tap MainGalleryView/Customize");
+            Game.Do("wait 3");
+            Assert.Contains("MainView/Content/Overview/Components/Content/CustomComponentBox[]/Subject  \"Classic Dots\"", Game.Do("show"));
+        }
+
+        [Fact]
+        public void GalleryRefusesWhatThePointsDoNotCover()
+        {
+            Hub(false);
+            Game.Do("tap Theme/Gallery");
+            Game.Do("wait 3");
+            var show = Buy("ButtonSFX", "SFX000002");
+            Assert.Contains("\"Purchase Failed\"", show);
+            Assert.Empty(Profile()["ownedComponents"].AsArray());
+        }
+
+        [Fact]
+        public void CustomizeEquipsAnOwnedComponentAndTheGameUsesIt()
+        {
+            Hub();
+            Game.Do("tap Theme/Gallery");
+            Game.Do("wait 3");
+            Buy("ButtonDots", "DOT000002");
+            Close();
+            Game.Do("tap MainGalleryView/Back");
+            Game.Do("wait 2");
+
+            Game.Do("tap Theme/Customize");
+            Game.Do("wait 3");
+            Game.Do("tap CustomComponentBox[]/Hitbox#2");
+            Game.Do("wait 1");
+            Assert.Contains("Inventory/Catalog/Label/Text  \"Dots\"", Game.Do("show"));
+            Game.Do("tap CustomPartBox[Dot]/Hitbox");
+            Game.Do("wait 1");
+            Assert.Contains("CustomComponentBox[]/Subject  \"Neon Dots\"", Game.Do("show"));
+            Game.Do("tap MainView/Back");
+            Game.Do("wait 2");
+
+            Assert.Equal("DOT000002", PlayerPrefs.GetString("Customize.SetA.Dot"));
+            Assert.Equal("DOT000002", (string)Profile()["equipped"]["Dot"]);
+            Assert.Equal("Textures/Gameplay/Neon/Dots/Regular_A", Customization.GetGraphical("Dot.Regular_A").texture.name);
+
+            Game.Start(File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS")));
+            Game.Do("wait 8");
+            Game.Do("tap Title/Hitbox");
+            Game.Do("wait 5");
+            Assert.True(Customization.IsReady);
+            Assert.Equal("Textures/Gameplay/Neon/Dots/Regular_A", Customization.GetGraphical("Dot.Regular_A").texture.name);
+        }
+
+        [Fact]
+        public void HitChartsRankTheSoldComponentsAllTimeAndMonthly()
+        {
+            Hub();
+            Game.Do("tap Theme/Gallery");
+            Game.Do("wait 3");
+            Buy("ButtonDots", "DOT000002");
+            Close();
+            Buy("ButtonSFX", "SFX000002");
+            Close();
+            Game.Do("tap MainGalleryView/Back");
+            Game.Do("wait 2");
+
+            Game.Do("tap Ranking/VisualHitChart");
+            Game.Do("wait 2");
+            var show = Game.Do("show");
+            Assert.Contains("Chart/Viewport/Content/CustomPartBox[None]/Subject  \"Neon Dots\"", show);
+            Assert.Contains("CustomPartBox[None]/Medal/Ordinal  \"ST\"", show);
+            Game.Do("tap Categories/Monthly");
+            Game.Do("wait 2");
+            Assert.Contains("CustomPartBox[None]/Subject  \"Neon Dots\"", Game.Do("show"));
+            Game.Do("tap VisualHitChart/Back");
+            Game.Do("wait 2");
+
+            Game.Do("tap Ranking/AuditoryHitChart");
+            Game.Do("wait 2");
+            show = Game.Do("show");
+            Assert.Contains("CustomPartBox[None]/Subject  \"Neon Clicks\"", show);
+            Assert.DoesNotContain("Neon Dots", show);
+            Assert.Contains("SFX000002", Get("/api/theme_components/audio/rank/monthly"));
+        }
+    }
+}
