@@ -39,9 +39,10 @@ namespace B2Engine.UI
         }
     }
 
-    // The pages are the active children of the ScrollRect's content, equally spaced along its horizontal
-    // normalized position. Snap/Next/Prev move there (easing out); a scroll the user made (the position
-    // moved by someone else) settles on the nearest page once the pointer is up, and reports it if it changed.
+    // The pages are the active children of the ScrollRect's content, each as wide as the ScrollRect (the content as wide as
+    // they are), equally spaced along its horizontal normalized position. Snap/Next/Prev move there (easing out); a scroll
+    // the user made (the position moved by someone else) settles on the nearest page once the pointer is up, and reports
+    // it if it changed.
     public class SnapToElement : MonoBehaviour
     {
         public Action<int> onValueChanged;
@@ -80,6 +81,7 @@ namespace B2Engine.UI
 
         void Update()
         {
+            Scroll.content?.SetWidth(Count * ((RectTransform)transform).rect.width);
             if (_duration >= 0)
             {
                 _time += Time.deltaTime;

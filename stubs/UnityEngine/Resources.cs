@@ -37,11 +37,14 @@ namespace UnityEngine
             return o;
         }
 
-        // A prefab: an inactive-in-scene template made from a layout; `<path>.layout` lists "Child/Path: Type Type" lines
-        // ("!Child/Path" for an object that starts inactive, such as a template the code clones and activates).
+        // A prefab: an inactive-in-scene template made from a layout, its root stretched over its parent (as a view's is);
+        // `<path>.layout` lists "Child/Path: Type Type" lines ("!Child/Path" for an object that starts inactive, such as a
+        // template the code clones and activates).
         static GameObject Template(string path, string name)
         {
             var g = new GameObject(name, true) { layout = true };
+            g.tr.anchorMin = g.tr.sizeDelta = Vector2.zero;
+            g.tr.anchorMax = Vector2.one;
             var file = FindFile(path, true);
             if (file != null)
                 foreach (var raw in File.ReadAllLines(file))

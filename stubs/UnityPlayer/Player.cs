@@ -30,12 +30,13 @@ namespace UnityPlayer
             }
         }
 
-        // The first scene: the main camera and the scene root with Program, then its first frame.
+        // The first scene: the main camera and the scene root with Program (a canvas: the views under it cover the screen),
+        // then its first frame.
         public static void Load()
         {
             Engine.Reset();
             new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
-            new GameObject("Program").AddComponent<Program>();
+            new GameObject("Program").AddComponent<Canvas>().gameObject.AddComponent<Program>();
             Engine.Step();
         }
 

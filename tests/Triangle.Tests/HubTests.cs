@@ -19,7 +19,7 @@ namespace Triangle.Tests
         // Taps (or runs) and lets the screen settle; what `show` prints then.
         static string Open(string tap)
         {
-            Game.Do(tap.StartsWith("key ") || tap.StartsWith("type ") ? tap : "tap " + tap);
+            Game.Do(tap.StartsWith("key ") || tap.StartsWith("type ") || tap.StartsWith("drag ") ? tap : "tap " + tap);
             Game.Do("wait 2");
             return Game.Do("show");
         }
@@ -39,6 +39,20 @@ namespace Triangle.Tests
             Assert.Contains("Pagination/Ranking  [toggle on]", show);
             Assert.Contains("Pagination/GameMode  [toggle off]", show);
             Assert.Contains("Titlebar/Subject  \"More\"", Open("Pagination/Other"));
+        }
+
+        // A swipe moves the carousel; let go, it settles on the nearest page, and the title and markers follow.
+        [Fact]
+        public void SwipingTheCarouselSettlesOnTheNearestPage()
+        {
+            Hub();
+            var show = Open("drag 600,700 100,700");
+            Assert.Contains("Titlebar/Subject  \"Enhance\"", show);
+            Assert.Contains("Pagination/Enhance  [toggle on]", show);
+            show = Open("drag 500,700 400,700");
+            Assert.Contains("Titlebar/Subject  \"Enhance\"", show);
+            Assert.Contains("Pagination/Enhance  [toggle on]", show);
+            Assert.Contains("Pagination/GameMode  [toggle on]", Open("drag 100,700 600,700"));
         }
 
         [Fact]

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.UI ScrollRect, layout groups and LayoutElement: headless, plain state
-// (nothing is laid out or scrolled; setting a normalized position fires onValueChanged when it changes).
+// Stand-in for UnityEngine.UI ScrollRect, layout groups and LayoutElement: headless, plain state (nothing is laid out;
+// setting a normalized position fires onValueChanged when it changes; a pointer drag scrolls a ScrollRect, clamped, no inertia).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -21,6 +21,41 @@ namespace UnityEngine.UI
 
         public float horizontalNormalizedPosition { get => _position.x; set => Scroll(new Vector2(value, _position.y)); }
         public float verticalNormalizedPosition { get => _position.y; set => Scroll(new Vector2(_position.x, value)); }
+
+        // A drag goes to the smallest shown ScrollRect whose screen rect (the screen is centred on the origin) holds the press;
+        // while held, the pointer's move over the scrollable length (content minus the ScrollRect's rect) moves the position.
+        static ScrollRect dragged;
+        static int pressed;
+        Vector3 last;
+
+        Rect View => ((RectTransform)transform).rect;
+
+        bool Holds(Vector3 m)
+        {
+            Rect r = View;
+            var p = transform.position;
+            if (!new Rect(p.x + r.x + Screen.width / 2f, p.y + r.y + Screen.height / 2f, r.width, r.height).Contains(m)) return false;
+            for (var t = transform; t != null; t = t.parent)
+                foreach (var g in t.GetComponents<CanvasGroup>()) if (g.alpha <= 0 || !g.blocksRaycasts) return false;
+            return true;
+        }
+
+        void Update()
+        {
+            Vector3 m = Input.mousePosition, d = m - last;
+            last = m;
+            if (Input.GetMouseButtonDown(0))
+            {
+                if (pressed != Time.frameCount) { pressed = Time.frameCount; dragged = null; }
+                if (Holds(m) && (dragged == null || View.width * View.height < dragged.View.width * dragged.View.height)) dragged = this;
+            }
+            else if (dragged == this && Input.GetMouseButton(0) && content != null)
+            {
+                Rect v = View, c = content.rect;
+                float w = c.width - v.width, h = c.height - v.height;
+                Scroll(new Vector2(w > 0 ? Mathf.Clamp01(_position.x - d.x / w) : _position.x, h > 0 ? Mathf.Clamp01(_position.y - d.y / h) : _position.y));
+            }
+        }
 
         void Scroll(Vector2 p)
         {
