@@ -18,12 +18,16 @@ namespace Triangle.Tests
     {
         private static WebApplication _server;
 
+        // Set by a test that means the game to throw (e.g. a feed read while the server is down); Start clears it.
+        public static bool MayThrow;
+
         public static void Start(string prefs = null)
         {
             var path = Path.Combine(Path.GetTempPath(), "triangle-tests", Guid.NewGuid() + ".json");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, prefs ?? "{}");
             Environment.SetEnvironmentVariable("TRIANGLE_PREFS", path);
+            MayThrow = false;
             Player.Load();
         }
 
@@ -64,9 +68,13 @@ namespace Triangle.Tests
             return Do("show");
         }
 
+        // A command; the test fails if the game threw during it.
         public static string Do(string command)
         {
-            return Player.Execute(command);
+            var output = Player.Execute(command);
+            if (!MayThrow)
+                Assert.Empty(Engine.Exceptions);
+            return output;
         }
     }
 }

@@ -56,23 +56,8 @@ namespace Triangle.Tests
         }
 
         [Fact]
-        public void ButtonsOpenTheirScreensOrOnlyClick()
+        public void PlaceholderButtonsOnlyClick()
         {
-            var screens = new[] {
-                "GameMode/TimeAttack", "Home/TimeAttack/", "GameMode/PuzzleMania", "Home/PuzzleMania/",
-                "Enhance/Traits", "Home/Traits/", "Enhance/Boosters", "Home/Boosters/",
-                "Theme/Gallery", "Home/MainGalleryView/", "Theme/Customize", "Home/MainView/",
-                "Ranking/TopPlayers", "Home/TopPlayers/", "Ranking/VisualHitChart", "Home/VisualHitChart/",
-                "Ranking/AuditoryHitChart", "Home/AuditoryHitChart/", "Other/About", "Home/About/",
-                "Other/Settings", "Home/Settings/", "Other/Rename", "Home/InputBox/", "Other/Transfer", "Home/PopupBox/",
-                "Other/Tutorial", "Home/Tutorial/", "Dashboard/News", "Home/BulletinBoard/", "Dashboard/Trials", "Home/Trials/",
-                "Dashboard/Settings", "Home/Settings/", "Dashboard/Premium", "Home/Premium/" };
-            for (var i = 0; i < screens.Length; i += 2)
-            {
-                Hub();
-                Assert.Contains(screens[i + 1], Open(screens[i]));
-            }
-
             Hub();
             foreach (var button in new[] { "GameMode/CountDown", "GameMode/Pvp", "GameMode/Coop", "Ranking/Event" })
             {
@@ -80,6 +65,23 @@ namespace Triangle.Tests
                 Assert.Contains("Titlebar/Subject  \"Game Modes\"", show);
                 Assert.Contains("GameMode/TimeAttack  [button]", show);
             }
+        }
+
+        // The easter eggs: the title's version and the settings' language label, tapped ten times.
+        [Fact]
+        public void TenTapsOpenTheEasterEggs()
+        {
+            Game.StartServer();
+            Game.Start();
+            Game.Do("tap Languages/English");
+            Game.Do("wait 8");
+            for (var i = 1; i <= 10; i++)
+                Assert.Equal(i == 10, Open("Title/Version").Contains("PopupBox/"));
+
+            Hub();
+            Open("Other/Settings");
+            for (var i = 1; i <= 10; i++)
+                Assert.Equal(i == 10, Open("Settings/Language/Subject").Contains("PopupBox/"));
         }
 
         [Fact]

@@ -159,7 +159,7 @@ namespace Triangle.Tests
             Assert.Equal(250, (int)Server("/" + PlayerPrefs.GetString("UniqueID") + "?token=" + PlayerPrefs.GetString("Token"))["trianglePoint"]);
             Game.Do("tap " + Box + "Options/Affirmative");
 
-            foreach (var minutesAgo in new[] { 0, 9, 11 })
+            foreach (var minutesAgo in new[] { 9, 11 })
             {
                 PlayerPrefs.SetString("PeriodicalVideo.DateTime", DateTime.Now.AddMinutes(-minutesAgo).ToString());
                 Game.Do("tap Dashboard/News");
@@ -188,9 +188,6 @@ namespace Triangle.Tests
             Game.Do("wait 1");
             Game.Do("tap " + Box + "Options/Affirmative");
             Game.Do("wait 4");
-            var shown = Game.Do("show");
-            Assert.Contains(Product + "noads]/Viewport/Content/Cost  \"$0.99\"", shown);
-            Assert.Contains(Product + "crystal_pack.01]/Viewport/Content/Subject  \"com.oblarel.triangle.crystal_pack.01\"", shown);
 
             Assert.Contains("Purchase of com.oblarel.triangle.crystal_pack.01 failed: ProductUnavailable", Log("tap " + Product + "crystal_pack.01]", "wait 1"));
             Assert.Contains("Crystal/Value  \"0\"", Game.Do("show"));

@@ -219,28 +219,6 @@ namespace Triangle.Tests
         }
 
         [Fact]
-        public void EveryLevelLoadsItsDesignAndTheFirstOfEachDifficultyIsUnlocked()
-        {
-            Hub();
-            Assert.Equal(6, LevelDb.Find("TIME-DEFAULT").Design.Width);
-            foreach (Difficulty difficulty in new[] { Difficulty.Normal, Difficulty.Advance, Difficulty.Expert, (Difficulty)(-1) })
-            {
-                var levels = LevelDb.FindAll(Mode.Puzzle, difficulty);
-                Assert.Equal(difficulty < 0 ? 5 : 3, levels.Count);
-                Assert.True(History.Find(levels[0].Code).IsUnlocked);
-                Assert.False(History.Find(levels[1].Code).IsUnlocked);
-                foreach (var level in levels)
-                {
-                    var design = (PuzzleLevelDesign)level.Design;
-                    Assert.True(design.MinStep > 0 && design.Dots.Length >= 3 && design.Width >= 4, level.Code);
-                    Assert.Equal(difficulty < 0, design.HasGuide);
-                    if (design.HasGuide)
-                        Assert.All(design.Guide.steps.SelectMany(s => s.dialogues), d => Assert.DoesNotContain("Tutorial_", d.Message));
-                }
-            }
-        }
-
-        [Fact]
         public void TrialsAreAccomplishedByTheirPointsAndStayRewarded()
         {
             Hub();

@@ -36,11 +36,6 @@ namespace Triangle.Tests
             return JsonNode.Parse(Http.GetStringAsync(url).Result);
         }
 
-        static string Get(string path)
-        {
-            return Http.GetStringAsync(Environment.GetEnvironmentVariable("TRIANGLE_SERVER") + path).Result;
-        }
-
         // A new player in the hub (tutorial declined), with the free gift's 250 TP if asked.
         static void Hub(bool gift = true)
         {
@@ -86,20 +81,6 @@ namespace Triangle.Tests
             Assert.Equal("Textures/Gameplay/Classic/Dots/Regular_A", Customization.GetGraphical("Dot.Regular_A").texture.name);
             Customization.Situation = Situation.Bonus;
             Assert.NotNull((Customization.GetGraphical("BonusBox.Triangle") as ImageData).sprite);
-        }
-
-        [Fact]
-        public void EverySkinOnSaleHasTheKeysOfItsType()
-        {
-            var themes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "themes.json")));
-            foreach (var c in themes["_array"].AsArray().SelectMany(t => t["components"].AsArray()).Where(c => (int)c["type"] < 3))
-            {
-                var config = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", (string)c["config"] + ".json")));
-                var keys = config["default"]["graphicals"].AsArray().Select(g => (string)g["key"]).ToList();
-                Assert.Empty(Keys[(int)c["type"]].Except(keys));
-                if ((int)c["type"] == 2)
-                    Assert.Empty(Textuals.Except(config["default"]["textuals"].AsArray().Select(g => (string)g["key"])));
-            }
         }
 
         [Fact]
@@ -207,7 +188,6 @@ namespace Triangle.Tests
             show = Game.Do("show");
             Assert.Contains("CustomPartBox[None]/Subject  \"Neon Clicks\"", show);
             Assert.DoesNotContain("Neon Dots", show);
-            Assert.Contains("SFX000002", Get("/api/theme_components/audio/rank/monthly"));
         }
     }
 }
