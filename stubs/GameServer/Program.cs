@@ -95,7 +95,6 @@ namespace Triangle.GameServer
                 User u = s.Transfer(f.GetValueOrDefault("accountNo"), f.GetValueOrDefault("password"));
                 return u == null ? Error(400, "Wrong account number or password.") : Json(s.Profile(u));
             });
-            app.MapGet("/api/devices/{id}/listdailyreward", (string id, string token) => Auth(id, token, out User u) ?? Json(new JsonArray()));
             app.MapPost("/api/devices/{id}/achievement", async (HttpRequest r, string id, string token) =>
             {
                 Dictionary<string, string> f = await Form(r);
@@ -107,13 +106,7 @@ namespace Triangle.GameServer
             });
             app.MapGet("/api/achievements", () => Results.Text(File.ReadAllText(Path.Combine(data, "achievements.json")), "application/json", Encoding.UTF8));
 
-            // Leaderboards (the old devices/* API and the leaderboard/* one)
-            foreach (string p in new[] { "all", "weekly", "daily" })
-            {
-                string prefix = p == "all" ? "" : p;
-                app.MapGet("/api/devices/" + prefix + "top50", () => Json(s.Top(p, 50)));
-                app.MapGet("/api/devices/{id}/" + prefix + "rank", (string id, string token) => Auth(id, token, out User u) ?? Json(s.Nearby(id, p, 20)));
-            }
+            // Leaderboards
             app.MapGet("/api/leaderboard/top/{period}/{n:int}", (string period, int n) => Json(s.Top(period, n)));
             app.MapGet("/api/leaderboard/{id}/nearby/{period}/{n:int}", (string id, string period, int n) =>
                 s.Users.ContainsKey(id) ? Json(s.Nearby(id, period, n)) : Error(404, "Device not found."));
@@ -122,16 +115,6 @@ namespace Triangle.GameServer
 
             // Themes and components on sale, purchases with trianglePoint, hit charts
             app.MapGet("/api/themes", () => Json(s.Themes));
-            app.MapPost("/api/themes/{themeId}", async (HttpRequest r, string themeId) =>
-            {
-                Dictionary<string, string> f = await Form(r);
-                IResult e = Auth(f.GetValueOrDefault("deviceId"), f.GetValueOrDefault("token"), out User u);
-                if (e != null) return e;
-                JsonNode theme = s.Themes["_array"].AsArray().FirstOrDefault(t => (string)t["_id"] == themeId);
-                if (theme == null) return Error(404, "Theme not found.");
-                List<string> ids = theme["components"].AsArray().Select(c => (string)c["_id"]).Where(id => !u.Owned.Contains(id)).ToList();
-                return Sold(u, s.Buy(u, ids, (int)theme["cost"], 0));
-            });
             app.MapPost("/api/theme_components/{componentId}", async (HttpRequest r, string componentId) =>
             {
                 Dictionary<string, string> f = await Form(r);

@@ -93,9 +93,6 @@ namespace Triangle.GameServer
             u.Prestige = Int(b["prestige"]) ?? u.Prestige;
             if (b["traits"] is JsonArray ta)
                 foreach (JsonNode t in ta) u.Traits[Int(t["_type"]) ?? -1] = Int(t["level"]) ?? 0;
-            else if (b["traits"] is JsonObject to)
-                foreach (KeyValuePair<string, JsonNode> t in to)
-                    u.Traits[int.TryParse(t.Key, out int k) ? k : Array.IndexOf(TraitNames, t.Key)] = Int(t.Value) ?? 0;
             if (b["equipped"] is JsonObject eq)
                 foreach (KeyValuePair<string, JsonNode> e in eq) u.Equipped[e.Key] = e.Value?.ToString();
             SetScores(u, b["scores"]);

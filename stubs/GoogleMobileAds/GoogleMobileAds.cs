@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads plugin (GoogleMobileAds.Api, AdMob): headless, no ad is shown. A load succeeds at once
-// (OnAdLoaded); a rewarded video, when shown, runs its whole course (opening, started, rewarded, closed) so reward code runs.
+// (OnAdLoaded).
 using System;
 
 namespace GoogleMobileAds.Api
@@ -69,15 +69,6 @@ namespace GoogleMobileAds.Api
         public event EventHandler<Reward> OnAdRewarded;
         public void LoadAd(AdRequest request, string adUnitId) { _loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); }
         public bool IsLoaded() => _loaded;
-
-        public void Show()
-        {
-            if (!_loaded) return;
-            _loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward { Type = "Reward", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
+        public void Show() => _loaded = false;
     }
 }

@@ -56,13 +56,9 @@ namespace UnityEngine.Purchasing
     {
         internal ProductCollection(Product[] all) { this.all = all; }
         public Product[] all { get; }
-        public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
     }
 
-    public class PurchaseEventArgs
-    {
-        public Product purchasedProduct { get; }
-    }
+    public class PurchaseEventArgs { }
 
     public interface IPurchasingModule { }
 
@@ -94,7 +90,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreListener
@@ -118,7 +113,6 @@ namespace UnityEngine.Purchasing
             readonly IStoreListener _listener;
             public Store(IStoreListener listener, ProductCollection products) { _listener = listener; this.products = products; }
             public ProductCollection products { get; }
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
             public void InitiatePurchase(Product product) => StandInStore.NextFrame(() => _listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
             public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
             public void RestoreTransactions(Action<bool> callback) => StandInStore.NextFrame(() => callback(false));

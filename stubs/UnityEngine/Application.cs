@@ -16,7 +16,6 @@ namespace UnityEngine
         public static void Quit() { Engine.QuitRequested = true; Console.WriteLine("[Application.Quit]"); }
         public static RuntimePlatform platform => RuntimePlatform.WindowsEditor;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static bool isEditor => true;
     }
 
     public static class Debug
@@ -28,7 +27,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         static void Write(LogType type, object message)
         {
             string text = message?.ToString() ?? "Null";
@@ -61,7 +59,6 @@ namespace UnityEngine
         public static float deltaTime => Engine.FrameTime * timeScale;
         public static float unscaledDeltaTime => Engine.FrameTime;
         public static float time => (float)t;
-        public static float unscaledTime => (float)ut;
         public static float realtimeSinceStartup => (float)ut;
         public static int frameCount { get; private set; }
         internal static void Advance() { frameCount++; t += timeScale / 30.0; ut += 1 / 30.0; }
@@ -73,7 +70,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
         static bool held, downNext, upNext, down, up;
         static Vector3 pointer;
-        // Host side: the next frame sees GetKeyDown/GetKeyUp(key) for that one frame.
+        // Host side: the next frame sees GetKeyUp(key) for that one frame.
         public static void PressKey(KeyCode key) => pending.Add(key);
         // Host side: the pointer (mouse button 0) moves to screenPosition, held or not; Down/Up on the frame it changes.
         public static void SetPointer(Vector3 screenPosition, bool held)
@@ -84,7 +81,6 @@ namespace UnityEngine
         internal static void Begin() { keys.UnionWith(pending); pending.Clear(); down = downNext; up = upNext; downNext = upNext = false; }
         internal static void End() { keys.Clear(); down = up = false; }
         internal static void Reset() { pending.Clear(); End(); held = downNext = upNext = false; pointer = Vector3.zero; }
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;

@@ -13,7 +13,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<(Object obj, double due)> doomed = new List<(Object, double)>();
-        internal class Inv { public MonoBehaviour b; public string m; public double due; public float rate; }
+        internal class Inv { public MonoBehaviour b; public string m; public double due; }
         internal static readonly List<Inv> invokes = new List<Inv>();
         static bool inFrame, inEof;
 
@@ -48,7 +48,7 @@ namespace UnityEngine
                 foreach (var i in invokes.ToArray())
                 {
                     if (i.due > Time.t + 1e-6 || !invokes.Contains(i)) continue;
-                    if (i.rate > 0) i.due += i.rate; else invokes.Remove(i);
+                    invokes.Remove(i);
                     Call(i.b, i.m);
                 }
                 if (Time.timeScale > 0) Each("FixedUpdate");
@@ -77,9 +77,6 @@ namespace UnityEngine
             QuitRequested = false;
             Exceptions.Clear();
         }
-
-        // Sends OnApplicationPause(paused) to every active behaviour (the app going to / coming back from the background).
-        public static void Pause(bool paused) { foreach (var b in behaviours.ToArray()) if (!b.dead && b.isActiveAndEnabled) Call(b, "OnApplicationPause", paused); }
 
         static void Each(string m)
         {

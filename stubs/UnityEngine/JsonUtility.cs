@@ -1,13 +1,10 @@
 // Stand-in for UnityEngine.JsonUtility: Unity's field rules (public or [SerializeField] fields of [Serializable] types,
-// arrays, List<T>, enums as int) mapped by reflection; System.Text.Json does the parsing and writing.
+// arrays, List<T>, enums as int) mapped by reflection; System.Text.Json does the parsing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -20,17 +17,6 @@ namespace UnityEngine
             using JsonDocument doc = JsonDocument.Parse(json);
             if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
             return (T)Read(doc.RootElement, typeof(T), null);
-        }
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            MemoryStream ms = new MemoryStream();
-            using (Utf8JsonWriter w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, IndentSize = 4, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-                Write(w, obj, obj.GetType());
-            return Encoding.UTF8.GetString(ms.ToArray());
         }
 
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
@@ -81,30 +67,6 @@ namespace UnityEngine
                 if (e.TryGetProperty(f.Name, out JsonElement v)) f.SetValue(o, Read(v, f.FieldType, f.GetValue(o)));
             (o as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return o;
-        }
-
-        static void Write(Utf8JsonWriter w, object v, Type t)
-        {
-            if (t == typeof(string)) w.WriteStringValue((string)v ?? "");
-            else if (t == typeof(bool)) w.WriteBooleanValue((bool)v);
-            else if (t.IsEnum) w.WriteNumberValue(Convert.ToInt64(v));
-            else if (t == typeof(float)) w.WriteNumberValue((float)v);
-            else if (t == typeof(double)) w.WriteNumberValue((double)v);
-            else if (t.IsPrimitive) w.WriteNumberValue(Convert.ToDecimal(v));
-            else if (t.IsArray || IsList(t))
-            {
-                w.WriteStartArray();
-                if (v != null) foreach (object item in (IEnumerable)v) Write(w, item, Element(t));
-                w.WriteEndArray();
-            }
-            else
-            {
-                v ??= New(t);
-                (v as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-                w.WriteStartObject();
-                foreach (FieldInfo f in Fields(t)) { w.WritePropertyName(f.Name); Write(w, f.GetValue(v), f.FieldType); }
-                w.WriteEndObject();
-            }
         }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         internal static void ResetIds() => nextId = 0;
         internal virtual Object Owner => this;
         public string name { get => Owner._name; set => Owner._name = value; }
-        public int GetInstanceID() => id;
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && dead;
         public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -142,11 +141,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Engine.Stop(c => c.owner == this && c.method == methodName);
         public void StopAllCoroutines() => Engine.Stop(c => c.owner == this);
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Inv { b = this, m = methodName, due = Time.t + time });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            Engine.invokes.Add(new Engine.Inv { b = this, m = methodName, due = Time.t + time, rate = repeatRate });
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.b == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.b == this && i.m == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.b == this && i.m == methodName);
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -51,6 +51,5 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => D.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static void DeleteKey(string key) { D.Remove(key); Save(); }
-        public static void DeleteAll() { D.Clear(); Save(); }
     }
 }

@@ -49,7 +49,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
         public float scaleFactor { get; set; } = 1;
         public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
     }

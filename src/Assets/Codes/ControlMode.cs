@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle
 {
-    /// <summary>
-    /// 操作模式 (Z: 單機版的滑鼠操作)。
-    /// </summary>
+    // Z: the mouse, on the standalone build
     public enum ControlMode
     {
         A,

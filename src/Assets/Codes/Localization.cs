@@ -1,5 +1,3 @@
-// The game's missing Localization: texts by key in the player's language (Preferences.language: 0 English, 1 Chinese),
-// from the TextAsset Data/Localization ("Key<TAB>English<TAB>Chinese" a line, "\n" for a line break).
 using System.Collections.Generic;
 using UnityEngine;
 using Oblarel.Triangle;
@@ -13,6 +11,7 @@ public static class Localization
         if (_table == null)
         {
             _table = new Dictionary<string, string[]>();
+            // A line: the key, then its text in each language, tab-separated
             foreach (var line in Resources.Load<TextAsset>("Data/Localization").text.Split('\n'))
             {
                 var cells = line.TrimEnd('\r').Replace("\\n", "\n").Split('\t');

@@ -1,5 +1,3 @@
-// The game's Toolbox: which boosters the player owns, kept in PlayerPrefs through WebRequest Toolbox
-// as [{"_type":n,"quantity":n}] (the Booster model's fields).
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;

@@ -20,7 +20,6 @@ namespace UnityEngine.UI
         }
 
         public float horizontalNormalizedPosition { get => _position.x; set => Scroll(new Vector2(value, _position.y)); }
-        public float verticalNormalizedPosition { get => _position.y; set => Scroll(new Vector2(_position.x, value)); }
 
         // A drag goes to the smallest shown ScrollRect whose screen rect (the screen is centred on the origin) holds the press;
         // while held, the pointer's move over the scrollable length (content minus the ScrollRect's rect) moves the position.

@@ -48,25 +48,19 @@ namespace UnityEngine.UI
     {
         public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        float _min, _max = 1, _value;
-        public float minValue { get => _min; set { _min = value; this.value = _value; } }
-        public float maxValue { get => _max; set { _max = value; this.value = _value; } }
+        float _value;
         public float value
         {
             get => _value;
             set
             {
-                float v = Math.Max(Math.Min(_min, _max), Math.Min(Math.Max(_min, _max), value));
+                float v = Math.Clamp(value, 0f, 1f);
                 if (v == _value) return;
                 _value = v;
                 onValueChanged.Invoke(v);
             }
         }
-        public float normalizedValue
-        {
-            get => _max == _min ? 0 : (_value - _min) / (_max - _min);
-            set => this.value = _min + (_max - _min) * Math.Clamp(value, 0f, 1f);
-        }
+        public float normalizedValue { get => _value; set => this.value = value; }
     }
 
     public class Dropdown : Selectable

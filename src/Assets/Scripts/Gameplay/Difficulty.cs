@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 難度 (PlayerPrefs "Gameplay.Difficulty"；教學為 -1)。
-	/// </summary>
+	// The tutorial's levels are -1
 	public enum Difficulty
 	{
 		Normal,

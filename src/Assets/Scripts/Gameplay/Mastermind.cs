@@ -2,9 +2,7 @@ using UnityEngine;
 
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 主題的主色 (稱讚字樣用)，主題沒有設定時為白色。
-	/// </summary>
+	// The theme's main colour (for the praise words); white when the theme sets none
 	public static class Mastermind
 	{
 		public static Color color

@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 幸運抽獎的獎品 (名稱也是圖片與翻譯的鍵)。
-	/// </summary>
+	// The lucky draw's prizes; a name is also the key of its image and text
 	public enum Prize
 	{
 		TP_x2,

@@ -2,9 +2,7 @@ using System;
 
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 連續的計數 (連擊、加成)：每延續一次加一並重新計時，時間用完就中斷歸零。
-	/// </summary>
+	// A count (combo, bonus): each hit adds one and restarts the timer; when time runs out it breaks back to 0
 	public class Streak
 	{
 		public int count;

@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 浮水印的濃淡。
-	/// </summary>
+	// A watermark's shade
 	public enum Tone
 	{
 		None,

@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 教學：一課的關卡與導引，步數不限；過關或離開都回到教學選單。
-	/// </summary>
+	// A lesson's level and guide, with no step limit; cleared or left, back to the tutorial menu
 	public class TutorialArena : PuzzleArena
 	{
 		protected override int DefaultStepLimit

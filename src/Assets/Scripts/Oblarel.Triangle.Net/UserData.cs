@@ -3,9 +3,7 @@ using SimpleJSON;
 using UnityEngine;
 using Oblarel.Triangle.Models;
 
-/// <summary>
-/// 與伺服器交換的玩家資料。ToJson 只寫出設定過的欄位，伺服器只更新收到的欄位。
-/// </summary>
+// ToJson writes only the fields that were set: the server updates only those
 public class UserData
 {
 	public string uniqueId;

@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle
 {
-    /// <summary>
-    /// 會隨時間回復的玩家參數。
-    /// </summary>
+    // A player parameter that recovers over time
     public enum Parameter
     {
         Stamina

@@ -1,6 +1,3 @@
-/// <summary>
-/// 站點：Program.Redirect 切換的場景。
-/// </summary>
 public enum Site
 {
     Home,

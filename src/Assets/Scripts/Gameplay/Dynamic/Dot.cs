@@ -3,9 +3,6 @@ using UnityEngine;
 
 namespace Oblarel.Triangle.Gameplay.Dynamic
 {
-	/// <summary>
-	/// 場上的點。
-	/// </summary>
 	public class Dot : MonoBehaviour
 	{
 		public enum Code
@@ -31,7 +28,7 @@ namespace Oblarel.Triangle.Gameplay.Dynamic
 			Dead
 		}
 
-		// 直徑 (世界單位，一格房間為 1)
+		// Diameter in world units (a room is 1)
 		public const float size = 0.5f;
 
 		public string id;
@@ -55,7 +52,7 @@ namespace Oblarel.Triangle.Gameplay.Dynamic
 			get { return state == State.Dead; }
 		}
 
-		// 可被道具變成殺手點或百搭點
+		// A booster can turn it into a killer or a wild dot
 		public bool IsInterchangeable
 		{
 			get { return state == State.Alive && IsRegular; }
@@ -128,7 +125,7 @@ namespace Oblarel.Triangle.Gameplay.Dynamic
 			transform.localScale = Vector3.one * Scale;
 		}
 
-		// 已被吞下或引爆，等待消失
+		// Swallowed or blown up, waiting to vanish
 		public void Doom()
 		{
 			state = State.Doomed;
@@ -167,9 +164,7 @@ namespace Oblarel.Triangle.Gameplay.Dynamic
 		}
 	}
 
-	/// <summary>
-	/// 主題中點的外觀。
-	/// </summary>
+	// A dot's look in the theme
 	public class DotData : GraphicalData
 	{
 		public Dot.Code code;

@@ -6,18 +6,8 @@ using B2Engine;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {
-	/// <summary>
-	/// 暫停視窗：分數與最佳紀錄，離開、繼續或重玩。
-	/// </summary>
 	public class PauseBox : View
 	{
-		static public PauseBox Create () {
-			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/PauseBox");
-			var obj = Instantiate (prefab) as GameObject;
-			obj.name = "PauseBox";
-			return obj.AddComponent<PauseBox> ();
-		}
-
 		#region Fields, Properties
 		public event EventHandler OnQuitButtonClicked;
 		public event EventHandler OnResumeButtonClicked;

@@ -4,9 +4,7 @@ using B2Engine;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {
-	/// <summary>
-	/// 時間到：「Time's Up」滑入畫面中央，兩秒後結束。
-	/// </summary>
+	// "Time's Up" slides in to the centre and ends two seconds later
 	public class TimesUpBox : ViewBackup
 	{
 		public Text noumenon;
@@ -54,7 +52,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			noumenon.rectTransform.anchoredPosition = _value;
 		}
 
-		// 重玩后部分更改Layout的执行
+		// Takes the skin again after a retry
 		public virtual void Reform ()
 		{
 			var _textualData = Customization.GetTextual ("ReadyBox.Noumenon");

@@ -4,18 +4,8 @@ using Booster = Oblarel.Triangle.Models.Booster;
 
 namespace Oblarel.Triangle.Gameplay.UI
 {
-	/// <summary>
-	/// 道具列：一排道具框 (BoosterBox)。
-	/// </summary>
 	public class Toolbar : View
 	{
-		static public Toolbar Create () {
-			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/Toolbar");
-			var obj = Instantiate (prefab) as GameObject;
-			obj.name = "Toolbar";
-			return obj.AddComponent<Toolbar> ();
-		}
-
 		#region Fields
 		protected List<BoosterBox> _boxes;
 		#endregion

@@ -2,9 +2,6 @@ using UnityEngine;
 
 namespace Oblarel.Triangle
 {
-  /// <summary>
-  /// 테마의 그래픽 요소 (텍스처와 색상)
-  /// </summary>
   public class GraphicalData {
     public Texture texture = null;
     public Color32 color32;
@@ -12,9 +9,7 @@ namespace Oblarel.Triangle
       get { return color32; }
     }
   }
-  /// <summary>
-  /// UI 이미지 요소: 스프라이트를 가지면 그 텍스처도 준비됩니다
-  /// </summary>
+  // Setting the sprite sets its texture too
   public class ImageData : GraphicalData {
     private Sprite _sprite = null;
     public Sprite sprite {
@@ -25,9 +20,6 @@ namespace Oblarel.Triangle
       }
     }
   }
-  /// <summary>
-  /// 테마의 텍스트 요소 (폰트, 스타일과 색상)
-  /// </summary>
   public class TextualData {
     public Font font = null;
     public FontStyle fontStyle;

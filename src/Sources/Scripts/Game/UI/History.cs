@@ -1,5 +1,3 @@
-// The game's History: a record per level code (unlocked; best step or score), kept in PlayerPrefs through WebRequest
-// History; a level without a record gets one, unlocked if it is the first of its mode and difficulty.
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;

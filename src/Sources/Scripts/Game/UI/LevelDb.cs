@@ -1,5 +1,3 @@
-// The game's level database (LevelDb): every level's code, mode, difficulty, order, next level and design, kept in
-// PlayerPrefs through WebRequest Level_Database; until something is stored there, the one shipped in Data/Json/default_leveldb.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -13,7 +11,6 @@ namespace Oblarel.Triangle
     public static class LevelDb
     {
         static List<BaseLevel> _levels = new List<BaseLevel>();
-        static string _json = "[]";
 
         public static BaseLevel Find(string code)
         {
@@ -35,7 +32,6 @@ namespace Oblarel.Triangle
                 level.FromJsonOverwrite(array[i]);
                 _levels.Add(level);
             }
-            _json = json;
         }
 
         public static void Sync(SyncDirection direction)
@@ -43,11 +39,6 @@ namespace Oblarel.Triangle
             WebRequest request = null;
             switch (direction)
             {
-                case SyncDirection.UploadOnly:
-                    request = WebRequest.Create(WebRequest.Method.POST, WebRequest.Type.Level_Database);
-                    request.json = _json;
-                    break;
-
                 case SyncDirection.DownloadOnly:
                     request = WebRequest.Create(WebRequest.Method.GET, WebRequest.Type.Level_Database);
                     request.onSucceed += () =>

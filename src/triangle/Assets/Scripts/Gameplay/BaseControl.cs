@@ -5,9 +5,7 @@ namespace Oblarel.Triangle.Gameplay {
 
 	using Oblarel.Triangle.Capture;
 
-	/// <summary>
-	/// 輸入的基底：記錄按下的手指，每個畫格依 arena.operation 推進操作。
-	/// </summary>
+	// Keeps the pressed fingers; each frame advances arena.operation
 	public abstract class BaseControl {
 		protected BaseArena arena;
 		protected Cameraman cameraman;

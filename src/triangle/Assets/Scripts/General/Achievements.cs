@@ -1,5 +1,3 @@
-// The game's Achievements: the trials defined on the server (WebRequest Achievement_Overview) and the status of each,
-// kept in PlayerPrefs through WebRequest Achievement_Statuses as {"<code>":<Trial.Status>,...}.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,5 +1,3 @@
-// The game's Scorekeeper: a point per Trial.Type, kept on the server as the profile's "scores"
-// (WebRequest Achievement_Scores: GET reads the profile, POST sends [{"_type":n,"value":n}]).
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;

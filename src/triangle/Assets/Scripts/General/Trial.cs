@@ -1,4 +1,3 @@
-// The game's Trial: the kinds of trial (achievement) a point is kept for, and the states a trial goes through.
 namespace Oblarel.Triangle
 {
     public class Trial

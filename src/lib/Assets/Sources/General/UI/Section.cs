@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.General.UI
 {
-    /// <summary>
-    /// 首頁輪播的頁面 (依 Complex 加入的順序)。
-    /// </summary>
+    // The hub carousel's pages, in the order Complex adds them
     public enum Section
     {
         GameMode,

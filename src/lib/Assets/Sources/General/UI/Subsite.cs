@@ -1,8 +1,6 @@
 namespace Oblarel.Triangle.General.UI
 {
-    /// <summary>
-    /// 首頁之上開啟的子畫面 (Home.Redirect)。
-    /// </summary>
+    // The screens opened over the hub (Home.Redirect)
     public enum Subsite
     {
         Title,
