@@ -238,6 +238,35 @@ namespace Triangle.Tests
         }
 
         [Fact]
+        public void WithRecordingOnTheGameEndsInTheResultBoxAndTheHubsGiftStillPays()
+        {
+            ToTimeAttack();
+            Tap("TimeAttack/Back");
+            Game.Do("tap Dashboard/Recorder");
+            Tap("GameMode/TimeAttack");
+            Game.Do("tap TimeAttack/Options/Singleplayer");
+            Game.Do("wait 70");
+            Assert.Contains(Result + "Body/WatchReplay  [button]", Game.Do("show"));
+            Tap(Result + "Footer/Quit", 3);
+            Tap("Dashboard/Gift");
+            var show = Tap(Popup + "Options/Affirmative", 2);
+            Assert.Contains(Popup + "Header/Subject  \"Gift Received\"", show);
+            Assert.Contains("StatusBar/TrianglePoint/Value  \"250\"", show);
+        }
+
+        [Fact]
+        public void ABoosterUsedInAGameIsGoneAfterARestart()
+        {
+            Play(Booster.Type.Sandglass);
+            Toolbox.Sync(Oblarel.Triangle.Net.SyncDirection.UploadOnly);   // owned and saved, as bought
+            Tap("BoosterBox [Sandglass]/Hitbox", 0.1f);
+            Tap("Infobar/Hitbox");
+            Tap("TimePauseBox/Window/Content/Footer/Quit", 2);
+            Game.Resume(System.IO.File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS")));
+            Assert.Contains("BoosterBox[Sandglass]/State  \"Not owned\"", Tap("Enhance/Boosters", 2));
+        }
+
+        [Fact]
         public void TrianglesScoreByAreaComboAndBonusAndSwallowWhatTheyEnclose()
         {
             Play();

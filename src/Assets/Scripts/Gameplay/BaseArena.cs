@@ -172,6 +172,9 @@ namespace Oblarel.Triangle.Gameplay
 
 			Release();
 			operation = Operation.None;
+
+			// a game left from the pause box keeps its spent boosters spent
+			Toolbox.Sync(SyncDirection.UploadOnly);
 		}
 
 		public virtual void Resume()
@@ -182,6 +185,9 @@ namespace Oblarel.Triangle.Gameplay
 		public virtual void GameOver()
 		{
 			_state = State.Over;
+
+			// the result box's replay thumbnail, of the screen's size
+			_thumbnail = new Texture2D(Screen.width, Screen.height);
 
 			Release();
 			operation = Operation.None;
@@ -213,6 +219,7 @@ namespace Oblarel.Triangle.Gameplay
 			WebClient.Instance.UpdateAccount(System.Text.Encoding.UTF8.GetBytes(_json.ToString()), null, null);
 
 			Scorekeeper.Sync(SyncDirection.UploadOnly);
+			Toolbox.Sync(SyncDirection.UploadOnly);
 		}
 
 		protected virtual void Settlement()
