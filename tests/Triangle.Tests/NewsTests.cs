@@ -42,7 +42,7 @@ namespace Triangle.Tests
         }
 
         // What the game writes to the console (Debug.Log, Application.OpenURL) while the commands run.
-        static string Log(params string[] commands)
+        internal static string Log(params string[] commands)
         {
             var previous = Console.Out;
             var log = new StringWriter();

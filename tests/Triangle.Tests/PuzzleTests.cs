@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Oblarel.Triangle;
+using Oblarel.Triangle.Gameplay;
 using Oblarel.Triangle.Models;
 using Xunit;
 
@@ -22,11 +23,12 @@ namespace Triangle.Tests
             return Game.Do("show");
         }
 
-        // A new player (the tutorial declined) in the list of a Puzzle Mania difficulty, then in its first level.
-        static string Level(string difficulty, string code)
+        // A new player (the tutorial declined; recording on if asked) in the list of a Puzzle Mania difficulty, then in its first level.
+        static string Level(string difficulty, string code, bool recording = false)
         {
             Game.ToHub();
             Do("tap " + Popup + "Options/Negative", 1);
+            if (recording) Do("tap Dashboard/Recorder", 0);
             Do("tap GameMode/PuzzleMania", 2);
             Do("tap Options/" + difficulty, 2);
             return Do("tap LevelBox (" + code + ")", 4);
@@ -67,7 +69,7 @@ namespace Triangle.Tests
         public void PuzzleLevelIsClearedWithStarsThenNextPauseRetryAndQuit()
         {
             var show = Level("Normal", "PUZZLE-N-000001");
-            Assert.Equal("2", Steps(show));
+            Assert.Equal("5", Steps(show));
             Assert.Equal(3, Count(show, "Dot [Regular_A]"));
             Assert.Equal(4, PII.Stamina);
 
@@ -85,10 +87,10 @@ namespace Triangle.Tests
             Assert.Contains("PuzzlePauseBox/Window/Content/Body/Score  \"0 <size=72>steps</size>\"", Do("tap Infobar/Hitbox", 1));
             Do("tap Footer/Resume", 1);
             LinkN2C();
-            Assert.Equal("1", Steps(Game.Do("show")));
+            Assert.Equal("4", Steps(Game.Do("show")));
             Do("tap Infobar/Hitbox", 1);
             show = Do("tap Footer/Retry", 4);
-            Assert.Equal("2", Steps(show));
+            Assert.Equal("5", Steps(show));
             Assert.Equal(3, Count(show, "Dot [Regular_C]"));
             Assert.Equal(2, PII.Stamina);
 
@@ -110,6 +112,7 @@ namespace Triangle.Tests
         public void RunningOutOfStepsEndsWithoutStarsOrRecord()
         {
             ToN2();
+            (Program.Arena as PuzzleArena).stepLimit = 2;   // no level has the dots to run past MinStep + 3
             LinkN2C();
             LinkN2A();
             var show = Do("wait 2", 0);
@@ -149,34 +152,58 @@ namespace Triangle.Tests
         public void UndoExtraStepStarsAndTheBestStep()
         {
             ToN2();
-            Assert.Equal("3", Steps(Do("tap BoosterBox [ExtraStep]/Hitbox", 0)));
-            Assert.Contains("BoosterBox [Undo]/Hitbox  [button, disabled]", Game.Do("show"));
-            LinkN2C();
-            var show = Game.Do("show");
-            Assert.Equal("2", Steps(show));
-            Assert.Equal(0, Count(show, "Dot [Regular_C]"));
-            show = Do("tap BoosterBox [Undo]/Hitbox", 1);
-            Assert.Equal("3", Steps(show));
-            Assert.Equal(3, Count(show, "Dot [Regular_C]"));
-            Assert.Contains("BoosterBox [Undo]/Hitbox  [button, disabled]", show);
-
-            // Three steps, one over the minimum: two stars.
+            // Three steps, one over the minimum, without a booster: two stars.
             LinkN2C();
             LinkN2A();
             LinkN2B();
-            show = Do("wait 4", 0);
+            var show = Do("wait 4", 0);
             Assert.Contains(Result + "Body/Stars/Star2  [toggle on]", show);
             Assert.Contains(Result + "Body/Stars/Star3  [toggle off]", show);
             Assert.Equal(3, (History.Find("PUZZLE-N-000002") as PuzzleRecord).Step);
 
-            // The A triangle swallows the C dots: two steps, three stars, the best record.
             Do("tap Footer/Retry", 4);
+            Assert.Equal("6", Steps(Do("tap BoosterBox [ExtraStep]/Hitbox", 0)));
+            Assert.Contains("BoosterBox [Undo]/Hitbox  [button, disabled]", Game.Do("show"));
+            LinkN2C();
+            show = Game.Do("show");
+            Assert.Equal("5", Steps(show));
+            Assert.Equal(0, Count(show, "Dot [Regular_C]"));
+            show = Do("tap BoosterBox [Undo]/Hitbox", 1);
+            Assert.Equal("6", Steps(show));
+            Assert.Equal(3, Count(show, "Dot [Regular_C]"));
+            Assert.Contains("BoosterBox [Undo]/Hitbox  [button, disabled]", show);
+
+            // The A triangle swallows the C dots: two steps, three stars, the best record.
             LinkN2A();
             LinkN2B();
             show = Do("wait 4", 0);
             Assert.Contains(Result + "Body/Stars/Star3  [toggle on]", show);
             Assert.Equal(2, (History.Find("PUZZLE-N-000002") as PuzzleRecord).Step);
             Assert.True(History.Find("PUZZLE-N-000003").IsUnlocked);
+        }
+
+        [Fact]
+        public void AClearedPuzzlePaysTrianglePointsByTheRuleAndItsLuckyDrawGivesAPrize()
+        {
+            Level("Normal", "PUZZLE-N-000001");
+            PlayN1();
+            // Two triangles, no score: 2 / 2 = 1.
+            Assert.Contains(Result + "Body/Rewards/TrianglePoint/Amount  \"1\"", Do("wait 4", 0));
+            Assert.Equal(1, Bank.GetBalance(Currency.TrianglePoint));
+            Do("tap LookAround/LuckyDraw", 1);
+            TimeAttackTests.Draw(Result);
+            Assert.Equal(Program.Arena.trianglePoint, Bank.GetBalance(Currency.TrianglePoint));
+        }
+
+        [Fact]
+        public void WithRecordingOnWatchReplayAndShareCallTheRecorder()
+        {
+            Level("Normal", "PUZZLE-N-000001", true);
+            PlayN1();
+            Do("wait 4", 0);
+            var log = NewsTests.Log("tap Body/WatchReplay", "tap Footer/Share");
+            Assert.Contains("[Everyplay] PlayLastRecording", log);
+            Assert.Contains("[Everyplay] ShowSharingModal", log);
         }
     }
 }

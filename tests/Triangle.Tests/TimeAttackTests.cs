@@ -198,19 +198,20 @@ namespace Triangle.Tests
             Assert.Contains("Titlebar/Subject  \"Time Attack\"", Tap("TimePauseBox/Window/Content/Footer/Quit", 2));
         }
 
-        // A lucky draw from the result box: the portrait tapped, the prize announced and applied, then a new result box.
-        static string Draw()
+        // A lucky draw from the (Time Attack or given) result box: the portrait tapped, the prize announced and applied, then a new result box.
+        internal static string Draw(string result = Result)
         {
+            var arena = Program.Arena;
             Assert.Contains("LuckyDraw/Portrait  [button]", Tap(Popup + "Options/Affirmative", 2));
             Assert.Contains(Popup + "Header/Subject  \"Congratulations!\"", Tap("LuckyDraw/Portrait", 8));
             var show = Tap(Popup + "Options/Affirmative", 5);
             var prize = (Prize)PlayerPrefs.GetInt("LuckyDraw.Prize");
             if (prize <= Prize.TP_x4)
-                Assert.Equal(Mathf.FloorToInt((Arena.numOfTriangles / 2f + Arena.score / 200f) * ((int)prize + 2)), Arena.trianglePoint);
+                Assert.Equal(Mathf.FloorToInt((arena.numOfTriangles / 2f + arena.score / 200f) * ((int)prize + 2)), arena.trianglePoint);
             else
                 Assert.True(Toolbox.Exists((Booster.Type)(prize - Prize.Booster_Sandglass)));
             Assert.False(PlayerPrefs.HasKey("LuckyDraw.Bonus"));
-            Assert.Contains(Result + "Body/Rewards/TrianglePoint/Amount  \"" + Arena.trianglePoint + "\"", show);
+            Assert.Contains(result + "Body/Rewards/TrianglePoint/Amount  \"" + arena.trianglePoint + "\"", show);
             return show;
         }
 

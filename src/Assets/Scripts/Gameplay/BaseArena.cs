@@ -9,6 +9,14 @@ using Oblarel.Triangle.Capture;
 using Oblarel.Triangle.Gameplay.Dynamic;
 using Oblarel.Triangle.Gameplay.UI;
 using Oblarel.Triangle.Net;
+using ShowOptions = UnityEngine.Advertisements.ShowOptions;
+using ShowResult = UnityEngine.Advertisements.ShowResult;
+using Advertisement = UnityEngine.Advertisements.Advertisement;
+using UnityAction = UnityEngine.Events.UnityAction;
+using PopupBox = Oblarel.Triangle.Common.UI.PopupBox;
+using Booster = Oblarel.Triangle.Models.Booster;
+using Trait = Oblarel.Triangle.Models.Trait;
+using Convert = System.Convert;
 
 namespace Oblarel.Triangle.Gameplay
 {
@@ -224,12 +232,195 @@ namespace Oblarel.Triangle.Gameplay
 
 		protected virtual void Settlement()
 		{
+			// Triangle Point
+
+			float _point = numOfTriangles / 2.0f + score / 200.0f;
+			_point *= 1.0f + Preferences.Instance.GetTraitLevel(Trait.Type.TrianglePointMultiplier) * 0.1f;
+			_point *= PlayerPrefs.GetFloat("LuckyDraw.Bonus", 1.0f);
+
+			trianglePoint = Mathf.FloorToInt(_point);
+			PlayerPrefs.DeleteKey("LuckyDraw.Bonus");
+
 			Bank.Deposit(Currency.TrianglePoint, trianglePoint);
 			Bank.Sync(SyncDirection.UploadOnly);
 		}
 
 		protected virtual void Announce()
 		{
+		}
+
+		/// <summary>
+		/// The result box's Lucky Draw, Watch Replay and Share.
+		/// </summary>
+		protected void HandleExtras(ResultBox resultBox)
+		{
+			resultBox.OnWatchReplayButtonClicked += delegate
+			{
+				Everyplay.PlayLastRecording();
+			};
+
+			resultBox.OnShareButtonClicked += delegate
+			{
+				Everyplay.ShowSharingModal();
+			};
+
+			resultBox.OnLuckyDrawButtonClicked += delegate
+			{
+				// Still On Cool Down?
+
+				bool isCoolingDown = true;
+
+				if (PlayerPrefs.HasKey("LuckyDraw.Free.DateTime"))
+				{
+					DateTime now = DateTime.Now;
+					DateTime stamp = Convert.ToDateTime(PlayerPrefs.GetString("LuckyDraw.Free.DateTime"));
+
+					double coolDown = 10.0; // minutes
+					double elapsed = now.Subtract(stamp).TotalMinutes;
+
+					if (elapsed <= coolDown)
+					{
+						Debug.LogFormat("No Free LuckyDraw. Cooldown left: {0} min(s)", coolDown - elapsed);
+						isCoolingDown = false;
+					}
+				}
+
+				// Instantiate Prefab
+
+				PopupBox popupBox = PopupBox.Create();
+				popupBox.transform.SetParent(Program.GetCanvas(RenderMode.ScreenSpaceOverlay).transform, false);
+
+				popupBox.type = PopupBox.Type.Polar;
+
+				// Magical Link
+
+				if (isCoolingDown)
+				{
+					popupBox.confirm.onClick.AddListener(delegate
+					{
+						// Set Option
+
+						ShowOptions option = new ShowOptions();
+						option.resultCallback = delegate(ShowResult result)
+						{
+							switch (result)
+							{
+								case ShowResult.Finished:
+									resultBox.Close();
+
+									LuckyDraw();
+									PlayerPrefs.SetString("LuckyDraw.Free.DateTime", DateTime.Now.ToString());
+
+									break;
+								case ShowResult.Skipped:
+									break;
+								case ShowResult.Failed:
+									break;
+							}
+						};
+
+						// Show!
+
+						Advertisement.Show(null, option);
+					});
+
+					popupBox.SetSubject(Localization.Get("LuckyDraw.Free.Confirmation.Subject"));
+					popupBox.SetMessage(string.Format(Localization.Get("LuckyDraw.Free.Confirmation.Message"), 1));
+				}
+
+				else
+				{
+					popupBox.confirm.onClick.AddListener(delegate
+					{
+						int price = 1;
+
+						if (Bank.GetBalance(Currency.Crystal) >= price)
+						{
+							UnityAction onUploadSucceed = null;
+							onUploadSucceed = delegate
+							{
+								resultBox.Close();
+								LuckyDraw();
+
+								Bank.RemoveEventListener(Bank.EventType.Upload_Success, onUploadSucceed);
+							};
+
+							Bank.AddEventListener(Bank.EventType.Upload_Success, onUploadSucceed);
+
+							Bank.Withdraw(Currency.Crystal, 1);
+							Bank.Sync(SyncDirection.UploadOnly);
+						}
+
+						else
+							Bank.NotEnough(Currency.Crystal);
+					});
+
+					popupBox.SetSubject(Localization.Get("LuckyDraw.Payment.Confirmation.Subject"));
+					popupBox.SetMessage(string.Format(Localization.Get("LuckyDraw.Payment.Confirmation.Message"), 1));
+				}
+			};
+		}
+
+		protected void LuckyDraw()
+		{
+			Lottery<Prize> lottery = new Lottery<Prize>();
+			{
+				lottery.Insert(Prize.TP_x2, 0.05f);
+				lottery.Insert(Prize.TP_x3, 0.025f);
+				lottery.Insert(Prize.TP_x4, 0.012f);
+
+				lottery.Insert(Prize.Booster_Sandglass, 0.3f);
+				lottery.Insert(Prize.Booster_Killer, 0.3f);
+				lottery.Insert(Prize.Booster_Wild, 0.3f);
+			}
+
+			Prize prize = lottery.Result;
+
+			PlayerPrefs.SetInt("LuckyDraw.Prize", (int)prize);
+
+			Debug.LogFormat("[LuckyDraw] Prize: {0}", prize);
+
+			switch (prize)
+			{
+				case Prize.TP_x2:
+					PlayerPrefs.SetFloat("LuckyDraw.Bonus", 2.0f);
+					break;
+				case Prize.TP_x3:
+					PlayerPrefs.SetFloat("LuckyDraw.Bonus", 3.0f);
+					break;
+				case Prize.TP_x4:
+					PlayerPrefs.SetFloat("LuckyDraw.Bonus", 4.0f);
+					break;
+				case Prize.Booster_Sandglass:
+					Toolbox.Fill(Booster.Type.Sandglass);
+					Toolbox.Sync(SyncDirection.UploadOnly);
+					break;
+				case Prize.Booster_Killer:
+					Toolbox.Fill(Booster.Type.Killer);
+					Toolbox.Sync(SyncDirection.UploadOnly);
+					break;
+				case Prize.Booster_Wild:
+					Toolbox.Fill(Booster.Type.Wild);
+					Toolbox.Sync(SyncDirection.UploadOnly);
+					break;
+				case Prize.Crystal_x3:
+					Bank.Deposit(Currency.Crystal, 3);
+					break;
+			}
+
+			UI.LuckyDraw luckyDraw = UI.LuckyDraw.Create();
+			luckyDraw.transform.SetParent(Program.GetCanvas().transform, false);
+
+			luckyDraw.Portrait.OnClicked += delegate
+			{
+				luckyDraw.Draw();
+			};
+
+			luckyDraw.OnDisposed += delegate
+			{
+				Bank.Withdraw(Currency.TrianglePoint, trianglePoint);
+				Settlement();
+			};
 		}
 
 		private void Update()

@@ -59,9 +59,10 @@ namespace Oblarel.Triangle.Gameplay
 			get { return !dots.Exists(delegate(Dot _d) { return _d.IsRegular && _d.IsSwallowable; }); }
 		}
 
+		// up to 3 steps over the minimum still earn 2 stars
 		protected virtual int DefaultStepLimit
 		{
-			get { return design.MinStep; }
+			get { return design.MinStep + 3; }
 		}
 
 		// 離開時回到的選單
@@ -228,7 +229,7 @@ namespace Oblarel.Triangle.Gameplay
 
 			if (!IsCleared)
 			{
-				Invoke("Announce", 1.0f);
+				Invoke("Settlement", 1.0f);
 				return;
 			}
 
@@ -240,7 +241,7 @@ namespace Oblarel.Triangle.Gameplay
 			_clearBox.onTerminated = delegate
 			{
 				Record();
-				Announce();
+				Settlement();
 			};
 			_clearBox.Initialize();
 		}
@@ -281,6 +282,8 @@ namespace Oblarel.Triangle.Gameplay
 			if (!string.IsNullOrEmpty(level.Next))
 				_resultBox.transform.Find<Button>("Window/Content/Footer/Next").interactable = History.Find(level.Next).IsUnlocked;
 
+			HandleExtras(_resultBox);
+
 			_resultBox.OnQuitButtonClicked += delegate
 			{
 				_resultBox.Close();
@@ -311,6 +314,13 @@ namespace Oblarel.Triangle.Gameplay
 					Program.Redirect(Site.Gameplay_PuzzleMania);
 				};
 			};
+		}
+
+		// the TP of the game, then the result box (again after a lucky draw)
+		protected override void Settlement()
+		{
+			base.Settlement();
+			Announce();
 		}
 
 		protected void Quit()

@@ -15,7 +15,8 @@ namespace Oblarel.Triangle.Gameplay
 			get { return "Tutorial"; }
 		}
 
-		protected override void Announce()
+		// a lesson pays nothing and shows no result box
+		protected override void Settlement()
 		{
 			Quit();
 		}
