@@ -198,19 +198,20 @@ namespace Triangle.Tests
             Assert.Contains("Titlebar/Subject  \"Time Attack\"", Tap("TimePauseBox/Window/Content/Footer/Quit", 2));
         }
 
-        // A lucky draw from the result box: the portrait tapped, the prize announced and applied, then a new result box.
-        static string Draw()
+        // A lucky draw from the (Time Attack or given) result box: the portrait tapped, the prize announced and applied, then a new result box.
+        internal static string Draw(string result = Result)
         {
+            var arena = Program.Arena;
             Assert.Contains("LuckyDraw/Portrait  [button]", Tap(Popup + "Options/Affirmative", 2));
             Assert.Contains(Popup + "Header/Subject  \"Congratulations!\"", Tap("LuckyDraw/Portrait", 8));
             var show = Tap(Popup + "Options/Affirmative", 5);
             var prize = (Prize)PlayerPrefs.GetInt("LuckyDraw.Prize");
             if (prize <= Prize.TP_x4)
-                Assert.Equal(Mathf.FloorToInt((Arena.numOfTriangles / 2f + Arena.score / 200f) * ((int)prize + 2)), Arena.trianglePoint);
+                Assert.Equal(Mathf.FloorToInt((arena.numOfTriangles / 2f + arena.score / 200f) * ((int)prize + 2)), arena.trianglePoint);
             else
                 Assert.True(Toolbox.Exists((Booster.Type)(prize - Prize.Booster_Sandglass)));
             Assert.False(PlayerPrefs.HasKey("LuckyDraw.Bonus"));
-            Assert.Contains(Result + "Body/Rewards/TrianglePoint/Amount  \"" + Arena.trianglePoint + "\"", show);
+            Assert.Contains(result + "Body/Rewards/TrianglePoint/Amount  \"" + arena.trianglePoint + "\"", show);
             return show;
         }
 
@@ -235,6 +236,35 @@ namespace Triangle.Tests
             Assert.Equal(0, Bank.GetBalance(Currency.Crystal));
             Assert.Equal(0, (int)Profile()["crystal"]);
             Assert.Contains("Titlebar/Subject", Tap(Result + "Footer/Quit", 3));
+        }
+
+        [Fact]
+        public void WithRecordingOnTheGameEndsInTheResultBoxAndTheHubsGiftStillPays()
+        {
+            ToTimeAttack();
+            Tap("TimeAttack/Back");
+            Game.Do("tap Dashboard/Recorder");
+            Tap("GameMode/TimeAttack");
+            Game.Do("tap TimeAttack/Options/Singleplayer");
+            Game.Do("wait 70");
+            Assert.Contains(Result + "Body/WatchReplay  [button]", Game.Do("show"));
+            Tap(Result + "Footer/Quit", 3);
+            Tap("Dashboard/Gift");
+            var show = Tap(Popup + "Options/Affirmative", 2);
+            Assert.Contains(Popup + "Header/Subject  \"Gift Received\"", show);
+            Assert.Contains("StatusBar/TrianglePoint/Value  \"250\"", show);
+        }
+
+        [Fact]
+        public void ABoosterUsedInAGameIsGoneAfterARestart()
+        {
+            Play(Booster.Type.Sandglass);
+            Toolbox.Sync(Oblarel.Triangle.Net.SyncDirection.UploadOnly);   // owned and saved, as bought
+            Tap("BoosterBox [Sandglass]/Hitbox", 0.1f);
+            Tap("Infobar/Hitbox");
+            Tap("TimePauseBox/Window/Content/Footer/Quit", 2);
+            Game.Resume(System.IO.File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS")));
+            Assert.Contains("BoosterBox[Sandglass]/State  \"Not owned\"", Tap("Enhance/Boosters", 2));
         }
 
         [Fact]
