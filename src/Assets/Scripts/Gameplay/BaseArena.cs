@@ -20,9 +20,6 @@ using Convert = System.Convert;
 
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 遊戲場的基底：棋盤上的點、連線成三角形、吞噬與消除、連擊與加成，以及一局的流程。
-	/// </summary>
 	public abstract class BaseArena : MonoBehaviour
 	{
 		public enum State
@@ -46,7 +43,7 @@ namespace Oblarel.Triangle.Gameplay
 		public int bestScore;
 		public int trianglePoint;
 
-		// 連線中的顏色 (百搭點不決定顏色)
+		// The colour of the link (a wild dot sets none)
 		public Dot.Code lastCode = Dot.Code.None;
 
 		public List<Dot> dots;
@@ -92,7 +89,7 @@ namespace Oblarel.Triangle.Gameplay
 			dots = new List<Dot>();
 			_connection = new List<Dot>();
 
-			// Bonus: 每吞下一個加成點，分數再乘二
+			// Bonus: each bonus dot swallowed doubles the score again
 			_bonus = new Streak(5.0f);
 			_bonus.onBegin += delegate
 			{
@@ -109,7 +106,7 @@ namespace Oblarel.Triangle.Gameplay
 				_view.particles["SpeedLine"].Stop();
 			};
 
-			// Combo: 時限內接著完成的三角形
+			// Combo: triangles made one after another within the time
 			_combo = new Streak(3.0f);
 			_combo.onBreak += delegate
 			{
@@ -132,7 +129,7 @@ namespace Oblarel.Triangle.Gameplay
 			width = _design.Width;
 			height = _design.Height;
 
-			// 預設距離剛好看到整個棋盤，可拉近或拉遠一半
+			// By default the whole board is in view; zoom in or out by half
 			Camera _camera = cameraman.camera;
 			float _distance = Mathf.Max(height, width / _camera.aspect) / (2.0f * Mathf.Tan(_camera.fieldOfView * 0.5f * Mathf.Deg2Rad));
 			cameraman.bounds = new Bounds(new Vector3(width / 2.0f, height / 2.0f, -_distance), new Vector3(width, height, _distance));
@@ -150,7 +147,7 @@ namespace Oblarel.Triangle.Gameplay
 
 			_bonus.duration = 5.0f + Mathf.Max(0.0f, Preferences.Instance.GetTraitLevel(Models.Trait.Type.BonusDuration)) * 0.5f;
 
-			// 開局的體力 (重玩時由呼叫者另外扣)
+			// The stamina of a game (a retry is charged by its caller)
 			PII.Stamina -= 1 + PlayerPrefs.GetInt("Gameplay.Difficulty");
 			PII.Sync(SyncDirection.UploadOnly);
 		}
@@ -210,9 +207,7 @@ namespace Oblarel.Triangle.Gameplay
 			Reset();
 		}
 
-		/// <summary>
-		/// 記錄這一局：最佳分數與三角形總數 (本機與伺服器)、挑戰的計數。
-		/// </summary>
+		// Records the game: best score and triangles (here and on the server), and the trials' points
 		protected void Payoff()
 		{
 			Preferences _preferences = Preferences.Instance;
@@ -249,9 +244,7 @@ namespace Oblarel.Triangle.Gameplay
 		{
 		}
 
-		/// <summary>
-		/// The result box's Lucky Draw, Watch Replay and Share.
-		/// </summary>
+		// The result box's Lucky Draw, Watch Replay and Share
 		protected void HandleExtras(ResultBox resultBox)
 		{
 			resultBox.OnWatchReplayButtonClicked += delegate
@@ -532,7 +525,7 @@ namespace Oblarel.Triangle.Gameplay
 
 		protected virtual void CatchUp(Dot _dot)
 		{
-			// 顏色不同就放掉整條連線
+			// Another colour lets the whole link go
 			if (lastCode != Dot.Code.None && _dot.code != Dot.Code.Wild && _dot.code != lastCode)
 			{
 				AudioPlayer.Play("SFX.Incorrect");
@@ -553,9 +546,7 @@ namespace Oblarel.Triangle.Gameplay
 				WindUp();
 		}
 
-		/// <summary>
-		/// 三角形完成：計分、吞下裡面的點、消除三個角，再放掉連線。
-		/// </summary>
+		// A triangle: score, swallow the dots inside, clear its corners, let the link go
 		protected void WindUp()
 		{
 			Vector3 _a = _connection[0].transform.position;
@@ -576,7 +567,7 @@ namespace Oblarel.Triangle.Gameplay
 			int _bonuses = 0;
 			foreach (Dot _victim in _victims)
 			{
-				// 可能已被殺手點引爆
+				// May have been blown up by a killer dot
 				if (!_victim.IsSwallowable)
 					continue;
 
@@ -589,7 +580,7 @@ namespace Oblarel.Triangle.Gameplay
 			foreach (Dot _corner in _connection)
 				OnWipeOut(_corner);
 
-			// 連擊與加成從下一個三角形起算 (這一個的每一分都一樣)
+			// Combo and bonus count from the next triangle
 			_combo.Extend();
 			_view.comboBox.SetCounter(_combo.count);
 
@@ -600,7 +591,7 @@ namespace Oblarel.Triangle.Gameplay
 			operation = Operation.None;
 		}
 
-		// p 是否在三角形內部 (不含邊上)
+		// Whether p is inside the triangle (not on an edge)
 		private static bool IsInside(Vector3 a, Vector3 b, Vector3 c, Vector3 p)
 		{
 			float ab = (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x);
@@ -658,9 +649,7 @@ namespace Oblarel.Triangle.Gameplay
 
 		// View
 
-		/// <summary>
-		/// 在畫面底層淡入一張大圖，duration 秒後淡出。
-		/// </summary>
+		// Fades a large picture in under the board, and out after duration seconds
 		protected void Watermark(Sprite _sprite, Color _color, Tone _tone, float _duration)
 		{
 			if (_watermark == null)

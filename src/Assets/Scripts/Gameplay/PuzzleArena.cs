@@ -16,21 +16,19 @@ using Board = System.Collections.Generic.List<System.Collections.Generic.KeyValu
 
 namespace Oblarel.Triangle.Gameplay
 {
-	/// <summary>
-	/// 解謎狂熱：關卡擺好的點，每連成一個三角形算一步；步數用完前消去所有一般點就過關。
-	/// </summary>
+	// Each triangle is a step; clearing every regular dot within the step limit clears the level
 	public class PuzzleArena : BaseArena
 	{
 		public BaseLevel level;
 		public PuzzleLevelDesign design;
 
-		// 可用的步數 (負數為不限)
+		// The steps a game may take (negative: no limit)
 		public int stepLimit;
 
-		// 導引進行到第幾步
+		// The guide's current step
 		private int _guide;
 
-		// 上一步之前的棋盤 (悔棋用)
+		// The board before the last step (for Undo)
 		private Board _undoable;
 
 		public new PuzzleView View
@@ -53,7 +51,7 @@ namespace Oblarel.Triangle.Gameplay
 			get { return stepLimit < 0 ? -1 : stepLimit - numOfTriangles; }
 		}
 
-		// 過關：場上不再有一般點
+		// Cleared: no regular dot is left
 		public bool IsCleared
 		{
 			get { return !dots.Exists(delegate(Dot _d) { return _d.IsRegular && _d.IsSwallowable; }); }
@@ -65,7 +63,7 @@ namespace Oblarel.Triangle.Gameplay
 			get { return design.MinStep + 3; }
 		}
 
-		// 離開時回到的選單
+		// The menu a quit goes back to
 		protected virtual string Menu
 		{
 			get { return "PuzzleMania_LevelSelection"; }
@@ -169,7 +167,7 @@ namespace Oblarel.Triangle.Gameplay
 
 		public override void Begin()
 		{
-			// 先一步一步說完導引的對話 (點一下換下一句；說完收起來再換下一步)
+			// First the guide's dialogues, step by step (a tap for the next line)
 			if (_guide < design.Guide.steps.Count)
 			{
 				View.DialogBox.onEnded = delegate { Invoke("Begin", 0.5f); };
@@ -246,9 +244,7 @@ namespace Oblarel.Triangle.Gameplay
 			_clearBox.Initialize();
 		}
 
-		/// <summary>
-		/// 記錄過關：最少的步數，並解鎖下一關。
-		/// </summary>
+		// Records a clear: the fewest steps, and unlocks the next level
 		protected void Record()
 		{
 			PuzzleRecord _record = History.Find(level.Code) as PuzzleRecord;
@@ -274,7 +270,7 @@ namespace Oblarel.Triangle.Gameplay
 			_resultBox.TrianglePoint.text = trianglePoint.ToString("0");
 			_resultBox.BestScore.text = _record.IsCompleted ? _record.Step.ToString("0") : "-";
 
-			// 星星與關卡選擇的算法相同；沒過關沒有星星，下一關要已解鎖才能前往
+			// Stars as the level selection counts them; no stars unless cleared; the next level only once unlocked
 			PuzzleRecord _run = new PuzzleRecord();
 			_run.Code = level.Code;
 			_run.Step = numOfTriangles;
@@ -338,7 +334,7 @@ namespace Oblarel.Triangle.Gameplay
 			onActivated = null;
 		}
 
-		// 體力夠再玩一次嗎 (不夠就提示)
+		// Enough stamina for another go (else a prompt)
 		private bool Affordable()
 		{
 			if (PII.Stamina >= Price)
@@ -376,7 +372,7 @@ namespace Oblarel.Triangle.Gameplay
 
 		protected override IEnumerator DoSwallowUp(Dot _murderer, Dot _victim, float _delay)
 		{
-			// 吞下殺手點：同色的點全部引爆
+			// A killer dot swallowed blows up every dot of its colour
 			if (_victim.code == Dot.Code.Killer)
 			{
 				foreach (Dot _d in dots)
@@ -389,9 +385,7 @@ namespace Oblarel.Triangle.Gameplay
 			return base.DoSwallowUp(_murderer, _victim, _delay);
 		}
 
-		/// <summary>
-		/// 悔棋：棋盤回到上一步之前，步數減一。
-		/// </summary>
+		// Undo: the board as before the last step, one step back
 		private void Undo()
 		{
 			StopAllCoroutines();
