@@ -159,6 +159,41 @@ namespace Triangle.Tests
             Assert.Equal("Textures/Gameplay/Neon/Dots/Regular_A", Customization.GetGraphical("Dot.Regular_A").texture.name);
         }
 
+        // Equipped in Customize, a sound skin's clips are what the audio player plays, also after a restart.
+        [Fact]
+        public void CustomizeHandsAnEquippedSoundSkinToTheAudioPlayer()
+        {
+            Hub();
+            Game.Do("tap Theme/Gallery");
+            Game.Do("wait 3");
+            Buy("ButtonSFX", "SFX000002");
+            Close();
+            Game.Do("tap MainGalleryView/Back");
+            Game.Do("wait 2");
+            foreach (var (part, skin) in new[] { ("SFX", "Neon"), ("Illustration", "Classic") })   // Neon Clicks, then the default
+            {
+                Game.Do("tap Theme/Customize");
+                Game.Do("wait 3");
+                Game.Do("tap CustomComponentBox[]/Hitbox#5");
+                Game.Do("wait 1");
+                Game.Do("tap CustomPartBox[" + part + "]/Hitbox");
+                Game.Do("wait 1");
+                Game.Do("tap MainView/Back");
+                Game.Do("wait 2");
+                Assert.Equal("Audio/" + skin + "/SFX.Drip", Drip());
+                Game.Resume(File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS")));
+                Game.Do("tap NoticeBoard/Viewport/Primary/Content/Options/Affirmative");
+                Assert.Equal("Audio/" + skin + "/SFX.Drip", Drip());
+            }
+        }
+
+        // The clip the audio player plays for SFX.Drip.
+        static string Drip()
+        {
+            var player = AudioPlayer.Instance.transform;
+            return Enumerable.Range(0, player.childCount).Select(player.GetChild).First(c => c.name.StartsWith("SFX.Drip ")).GetComponent<AudioSource>().clip.name;
+        }
+
         [Fact]
         public void HitChartsRankTheSoldComponentsAllTimeAndMonthly()
         {
@@ -183,7 +218,13 @@ namespace Triangle.Tests
             Game.Do("tap VisualHitChart/Back");
             Game.Do("wait 2");
 
+            var server = Environment.GetEnvironmentVariable("TRIANGLE_SERVER");
+            Environment.SetEnvironmentVariable("TRIANGLE_SERVER", "http://127.0.0.1:1");
             Game.Do("tap Ranking/AuditoryHitChart");
+            Game.Do("wait 2");
+            Environment.SetEnvironmentVariable("TRIANGLE_SERVER", server);
+            Assert.Contains("Subject  \"Connection - Error\"", Game.Do("show"));
+            Game.Do("tap " + Ok);
             Game.Do("wait 2");
             show = Game.Do("show");
             Assert.Contains("CustomPartBox[None]/Subject  \"Neon Clicks\"", show);

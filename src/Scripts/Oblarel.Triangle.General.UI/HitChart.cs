@@ -167,10 +167,7 @@ namespace Oblarel.Triangle.General.UI
             popupBox.Initialize();
             popupBox.affirmative.onClick.AddListener(() =>
             {
-                WebClient.Instance.GetTopVisualComponents(this.period,
-                    (_u) => { OnReceiveTopComponentsSucceed(_u); },
-                    (_e) => { OnReceiveTopComponentsErrored(_e); }
-                );
+                this.Refresh();
             });
             popupBox.SetSubject("Connection - Error");
             popupBox.SetMessage("Retry?");

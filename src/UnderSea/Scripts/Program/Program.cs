@@ -90,6 +90,11 @@ public class Program : ViewBackup
                     json.Remove(key);
                 json.Insert(key, JSON.Parse(config.text));
                 Customization.Instance.Reload(t);
+                // A sound skin: the audio player plays its clips for the keys it holds.
+                var auditories = json[key]["default"]["auditories"].AsArray;
+                for (var i = 0; i < auditories.Count; i++)
+                    if (AudioPlayer.Contains(auditories[i]["key"].Value))
+                        AudioPlayer.Instance.Replace(auditories[i]["key"].Value, Customization.GetAuditory(auditories[i]["key"].Value).clip);
             }, Debug.LogError);
         }
         Debug.LogFormat("[Program] Customization ready: {0}", Customization.IsReady);
