@@ -58,6 +58,7 @@ namespace Triangle.GameServer
             form.TryGetValue("deviceType", out u.DeviceType);
             form.TryGetValue("deviceOS", out u.DeviceOS);
             if (form.TryGetValue("username", out string name) && name != "") u.Username = name;
+            for (int i = 0; i < TraitNames.Length; i++) u.Traits[i] = 0;   // a new account has each trait at level 0
             Users[u.Id] = u;
             return u;
         }

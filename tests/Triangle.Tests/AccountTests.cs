@@ -88,10 +88,14 @@ namespace Triangle.Tests
             Assert.Equal(500, (int)profile["trianglePoint"]);
             Assert.Equal(1234, (int)profile["point"]);
             Assert.Equal(3, (int)profile["traits"][0]["level"]);
+            Assert.Equal(2, (int)profile["prestige"]);   // levelup_1's prestige 10, five a level
             Assert.Equal(1, PlayerPrefs.GetInt("IsDataMigrated") * PlayerPrefs.GetInt("IsRenamed"));
             var show = Game.Do("show");
             Assert.Contains("StatusBar/TrianglePoint/Value  \"500\"", show);
             Assert.DoesNotContain("Title/Hitbox", show);
+            Game.Do("tap Enhance/Traits");
+            Game.Do("wait 1");
+            Assert.Contains("TraitBox[ExtraTime]/Level  \"Level 3/30\"", Game.Do("show"));
         }
 
         [Fact]
@@ -125,6 +129,7 @@ namespace Triangle.Tests
         {
             ToHub();
             string oldDevice = Prefs(), oldId = PlayerPrefs.GetString("UniqueID"), oldToken = PlayerPrefs.GetString("Token");
+            Server(oldId + "?token=" + oldToken, "{\"trianglePoint\":250,\"traits\":{\"ExtraTime\":3}}");
             Game.Do("tap Other/Transfer");
             Game.Do("wait 1");
             Game.Do("tap " + Box + "Options/Affirmative");
@@ -152,6 +157,11 @@ namespace Triangle.Tests
             Assert.Equal("Alice", (string)Profile()["username"]);
             Assert.Contains("Title/Hitbox", Game.Do("show"));
             Assert.True((bool)Profile(oldId, oldToken)["disabled"]);
+            Game.Do("tap Title/Hitbox");   // straight in: no migration, no name prompt
+            Game.Do("wait 5");
+            Assert.DoesNotContain("InputBox", Game.Do("show"));
+            Assert.Contains("StatusBar/TrianglePoint/Value  \"250\"", Game.Do("show"));
+            Assert.Equal(3, (int)Profile()["traits"][0]["level"]);
 
             show = Game.Resume(oldDevice);
             Assert.Contains(Box + "Header/Subject  \"Account Disabled\"", show);
@@ -160,6 +170,9 @@ namespace Triangle.Tests
             Assert.NotEqual(oldId, PlayerPrefs.GetString("UniqueID"));
             Assert.False((bool)Profile()["disabled"]);
             Assert.DoesNotContain("Title/Hitbox", Game.Do("show"));
+            Game.Do("tap Enhance/Traits");
+            Game.Do("wait 1");
+            Assert.Contains("TraitBox[ExtraTime]/Level  \"Level 0/20\"", Game.Do("show"));
         }
 
         [Fact]

@@ -232,6 +232,9 @@ namespace Oblarel.Triangle.General.UI
                 () =>
                 {
                     loadingBox.Eliminate();
+                    // The account comes migrated and named: the next start logs straight in.
+                    PlayerPrefs.SetInt("IsDataMigrated", 1);
+                    PlayerPrefs.SetInt("IsRenamed", 1);
                     Program.Instance.Restart();
                 },
                 _e =>
@@ -411,6 +414,7 @@ namespace Oblarel.Triangle.General.UI
             }
             _userData.point = PlayerPrefs.GetInt("BestScore");
             _userData.trianglePoint = PlayerPrefs.GetInt("TrianglePoint");
+            _userData.prestige = PlayerPrefs.GetInt("Prestige");
 
             var loadingBox = Oblarel.Triangle.Common.UI.LoadingBox.Create();
             loadingBox.transform.SetParent(Program.GetCanvas(RenderMode.ScreenSpaceCamera).transform, false);
