@@ -156,6 +156,7 @@ namespace Triangle.Tests
             var shown = Game.Do("show");
             Assert.Contains("Header/Subject  \"Gift Received\"", shown);
             Assert.Contains("TrianglePoint/Value  \"250\"", shown);
+            Assert.DoesNotContain("/Caution", shown);   // no widget's mark while the gift cools down
             Assert.Equal(250, (int)Server("/" + PlayerPrefs.GetString("UniqueID") + "?token=" + PlayerPrefs.GetString("Token"))["trianglePoint"]);
             Game.Do("tap " + Box + "Options/Affirmative");
 
@@ -166,7 +167,9 @@ namespace Triangle.Tests
                 Game.Do("wait 2");
                 Game.Do("tap BulletinBoard/Back");
                 Game.Do("wait 2");
-                Assert.Contains(minutesAgo < 10 ? "Dashboard/Gift  [button, disabled]" : "Dashboard/Gift  [button]", Game.Do("show"));
+                shown = Game.Do("show");
+                Assert.Contains(minutesAgo < 10 ? "Dashboard/Gift  [button, disabled]" : "Dashboard/Gift  [button]", shown);
+                Assert.Equal(minutesAgo > 10, shown.Contains("Dashboard/Gift/Caution"));
             }
         }
 
@@ -174,6 +177,10 @@ namespace Triangle.Tests
         public void InterstitialComesWithEachPageUnlessNoAds()
         {
             Hub();
+            var log = Log("tap Dashboard/News", "wait 2", "tap BulletinBoard/Back", "wait 2");   // within 7 minutes of the start
+            Assert.Contains("No Enforced Interstitial. Cooldown left: ", log);
+            Assert.DoesNotContain("HandleInterstitialLoaded", log);
+            PlayerPrefs.SetString("EnforcedInterstitial.DateTime", DateTime.Now.AddMinutes(-8).ToString());
             Assert.Contains("HandleInterstitialLoaded event received.", Log("tap Dashboard/News", "wait 2", "tap BulletinBoard/Back", "wait 2"));
             PlayerPrefs.SetInt("NoAds", 1);
             Assert.DoesNotContain("HandleInterstitialLoaded", Log("tap Dashboard/News", "wait 2"));

@@ -143,7 +143,7 @@ namespace Triangle.Tests
         public void EveryTraitAtItsCapOffersPrestige()
         {
             // Every trait a level below the cap of 20, and the TP for the last levels: 6 x floor(20 x 1.35^20) = 6 x 8085.
-            Hub("{\"trianglePoint\":50000,\"traits\":[" + string.Join(",", Enumerable.Range(0, 7).Select(t => "{\"_type\":" + t + ",\"level\":19}")) + "]}");
+            Hub("{\"trianglePoint\":50000,\"traits\":" + Levels(19) + "}");
             Tap("Enhance/Traits");
             foreach (var trait in Traits)
                 Game.Do("tap TraitBox[" + trait + "]");
@@ -164,6 +164,23 @@ namespace Triangle.Tests
             Assert.Equal(0, Level(0));
             Assert.Contains(account["scores"].AsArray(), s => (int)s["_type"] == (int)Trial.Type.Time_Prestige && (int)s["value"] == 1);
             Assert.Equal(Trial.Status.Accomplished, Achievements.Find("TIME-PRESTIGE-01").Status);
+
+            // Prestige 4 is the last: every trait at its cap of 40 offers no prestige, and the levels stay.
+            Account("{\"prestige\":4,\"trianglePoint\":40000000,\"traits\":" + Levels(39) + "}");
+            Restart();
+            Tap("Enhance/Traits");
+            foreach (var trait in Traits)
+                Game.Do("tap TraitBox[" + trait + "]");
+            Tap("Traits/Save");
+            show = Open(Ok);
+            Assert.DoesNotContain("\"Prestige\"", show);
+            Assert.Contains("TraitBox[ExtraTime]/Level  \"Level 40/40\"", show);
+        }
+
+        // Every trait at the given level, as the server's traits.
+        static string Levels(int level)
+        {
+            return "[" + string.Join(",", Enumerable.Range(0, 7).Select(t => "{\"_type\":" + t + ",\"level\":" + level + "}")) + "]";
         }
 
         [Fact]

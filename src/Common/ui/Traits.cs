@@ -440,6 +440,7 @@ namespace Oblarel.Triangle.General.UI
 		public void Snapshot()
 		{
 			PlayerPrefs.SetInt("Snapshot.TrianglePoint", Bank.GetBalance(Currency.TrianglePoint));
+			PlayerPrefs.SetInt("Snapshot.Prestige", Preferences.Instance.prestige);
 
 			foreach (Trait.Type type in traitBoxes.Keys)
 			{

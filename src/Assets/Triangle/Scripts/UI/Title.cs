@@ -114,7 +114,7 @@ namespace Oblarel.Triangle.General.UI
             LevelDb.Sync(SyncDirection.DownloadOnly);
             History.Sync(SyncDirection.DownloadOnly);
             Eliminate();
-            PlayerPrefs.SetString("EnforcedVideo.DateTime", DateTime.Now.ToString());
+            PlayerPrefs.SetString("EnforcedInterstitial.DateTime", DateTime.Now.ToString());
             home.Return();
             AudioPlayer.Play("SFX.GameStart");
         }
