@@ -129,7 +129,7 @@ namespace Triangle.Tests
         {
             ToHub();
             string oldDevice = Prefs(), oldId = PlayerPrefs.GetString("UniqueID"), oldToken = PlayerPrefs.GetString("Token");
-            Server(oldId + "?token=" + oldToken, "{\"trianglePoint\":250,\"traits\":{\"ExtraTime\":3}}");
+            Server(oldId + "?token=" + oldToken, "{\"trianglePoint\":250,\"traits\":[{\"_type\":0,\"level\":3}]}");
             Game.Do("tap Other/Transfer");
             Game.Do("wait 1");
             Game.Do("tap " + Box + "Options/Affirmative");

@@ -12,9 +12,7 @@ using Oblarel.Triangle.General.UI;
 using Oblarel.Triangle.Net;
 using CustomComponent = Oblarel.Triangle.Models.CustomComponent;
 
-/// <summary>
-/// 程式進入點：第一個場景的根物件，負責啟動、站點切換與重新啟動。
-/// </summary>
+// The first scene's root: starts the game, switches sites and restarts
 public class Program : ViewBackup
 {
     public static string version = "3.0.1";
@@ -53,9 +51,7 @@ public class Program : ViewBackup
         }
     }
 
-    /// <summary>
-    /// 程式啟動時只做一次：音效與各項服務。
-    /// </summary>
+    // Once at start: audio and the services
     private void Start()
     {
         AudioPlayer.Mixer = Resources.Load<AudioMixer>("Audio/Mixer");
@@ -71,9 +67,7 @@ public class Program : ViewBackup
         Boot();
     }
 
-    /// <summary>
-    /// 主題：登入後 (擁有的組件隨帳號同步) 載入裝備中五個組件的設定 (config 是設定檔的資源路徑)；自訂變更後再執行一次。
-    /// </summary>
+    // After login (owned components synced): loads the configs of the five equipped components; again after Customize
     private IEnumerator Reskin()
     {
         while (!WebClient.Instance.IsAuthenticated)
@@ -100,9 +94,7 @@ public class Program : ViewBackup
         Debug.LogFormat("[Program] Customization ready: {0}", Customization.IsReady);
     }
 
-    /// <summary>
-    /// 每次啟動 (含重新啟動)：讀取帳號與設定，再進入第一個畫面。
-    /// </summary>
+    // Each start (restarts too): account and settings, then the first screen
     private void Boot()
     {
         WebClient.Instance.Initialize();
@@ -113,9 +105,7 @@ public class Program : ViewBackup
         Launch();
     }
 
-    /// <summary>
-    /// 首次遊玩先選擇語系，之後都從開場畫面開始。
-    /// </summary>
+    // The language selection on the first run, else the title
     private void Launch()
     {
         if (!PlayerPrefs.HasKey("IsFirstPlay"))
@@ -137,9 +127,6 @@ public class Program : ViewBackup
         return Instance._canvases[renderMode];
     }
 
-    /// <summary>
-    /// 切換站點：清除目前的畫面，建立新站點。
-    /// </summary>
     public static void Redirect(Site site)
     {
         Debug.LogFormat("[Program] Redirect: {0}", site);
@@ -165,9 +152,7 @@ public class Program : ViewBackup
         }
     }
 
-    /// <summary>
-    /// 建立遊戲場，公開為 Arena，並開始遊戲。
-    /// </summary>
+    // Makes the arena, public as Arena, and starts the game
     private void AddArena<T>() where T : BaseArena
     {
         var arena = new GameObject(typeof(T).Name).AddComponent<T>();
@@ -176,9 +161,6 @@ public class Program : ViewBackup
         arena.Initialize();
     }
 
-    /// <summary>
-    /// 放棄目前進度，重新啟動。
-    /// </summary>
     public void Restart()
     {
         Debug.Log("[Program] Restart");
