@@ -138,7 +138,11 @@ namespace Triangle.Tests
             Assert.Contains("Infobar/Hitbox  [button, disabled]", show);
             Assert.Contains(Localization.Get("Tutorial_01.Step_02"), Do("tap DialogBox/Hitbox", 1));
             Assert.Contains(Localization.Get("Tutorial_01.Step_03"), Do("tap DialogBox/Hitbox", 1));
-            Assert.Contains("Infobar/Hitbox  [button]", Do("tap DialogBox/Hitbox", 1));
+            // The last line: the tutor fades out over a second, so half a second later it is still seen.
+            Do("tap DialogBox/Hitbox", 0);
+            Game.Do("wait 0.5");
+            Assert.InRange((Program.Arena as PuzzleArena).View.DialogBox.tutor.GetComponent<CanvasGroup>().alpha, 0.2f, 0.6f);
+            Assert.Contains("Infobar/Hitbox  [button]", Do("wait 0.5", 0));
 
             Link(0.6f, 0.7f, 3.4f, 1.2f, 1.8f, 3.4f);
             show = Do("wait 4", 0);

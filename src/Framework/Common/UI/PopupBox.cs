@@ -234,13 +234,13 @@ namespace Oblarel.Triangle.Common.UI
         private IEnumerator Rescaler(Vector2 value, float duration)
         {
             var rect = this._components["Viewport@RectTransform"] as RectTransform;
-            var from = rect.sizeDelta;
+            var from = (Vector2)rect.localScale;
             var to = value;
             var time = 0f;
             while (time <= duration)
             {
                 time += Time.deltaTime;
-                this.Resize(Math.EaseOutQuad(time, from, to, duration));
+                this.Rescale(Math.EaseOutQuad(time, from, to, duration));
                 yield return new WaitForEndOfFrame();
             }
         }

@@ -67,7 +67,7 @@ namespace Oblarel.Triangle.Common.UI
                 this._routines.Remove(routine);
             }
 
-            this._routines.Add("Translate", Translater(value, 0.5f));
+            this._routines.Add("Translate", Translater(value, duration));
             this.StartCoroutine(this._routines["Translate"]);
         }
         private IEnumerator Translater(Vector3 value, float duration)
@@ -100,7 +100,7 @@ namespace Oblarel.Triangle.Common.UI
                 this._routines.Remove(routine);
             }
 
-            this._routines.Add("Fade", Fader(value, 0.5f));
+            this._routines.Add("Fade", Fader(value, duration));
             this.StartCoroutine(this._routines["Fade"]);
         }
         private IEnumerator Fader(float value, float duration)

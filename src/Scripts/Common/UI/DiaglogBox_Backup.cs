@@ -114,7 +114,7 @@ namespace Oblarel.Triangle.Common.UI
             RectTransform _rect = transforms["Primary"] as RectTransform;
 			Vector2 _from = _rect.anchoredPosition;
 			Vector2 _to = new Vector2 (_from.x, 0f);
-			iTween.ValueTo (gameObject, iTween.Hash ("from", _from, "to", _to, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnTranslate"));
+			iTween.ValueTo (gameObject, iTween.Hash ("name", "Alpha", "from", _from, "to", _to, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnTranslate"));
         }
 
         public void Hide()
@@ -132,7 +132,7 @@ namespace Oblarel.Triangle.Common.UI
             RectTransform _rect = transforms["Primary"] as RectTransform;
             Vector2 _from = _rect.anchoredPosition;
             Vector2 _to = new Vector2(_from.x, -_rect.sizeDelta.y);
-			iTween.ValueTo (gameObject, iTween.Hash ("from", _from, "to", _to, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnTranslate"));
+			iTween.ValueTo (gameObject, iTween.Hash ("name", "Alpha", "from", _from, "to", _to, "time", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnTranslate"));
         }
 
 		private void OnTranslate (Vector2 _value)

@@ -87,7 +87,7 @@ namespace Oblarel.Triangle.Common.UI
             var component = field.GetComponent<FormField>();
             component.label.text        = label;
             component.placeholder.text  = placeholder;
-            component.value.text        = value;
+            component.inputField.text   = value;
             // Initialized component
             component.inputField.onEndEdit.AddListener((string _v) => OnEdit(_v));
             // Fill list

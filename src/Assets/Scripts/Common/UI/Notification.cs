@@ -95,7 +95,7 @@ namespace Oblarel.Triangle.Common.UI
                 }
             }
 
-            _routines.Add("Translate", Translater(value, 0.5f));
+            _routines.Add("Translate", Translater(value, duration));
             StartCoroutine(_routines["Translate"]);
         }
 

@@ -71,7 +71,7 @@ namespace Oblarel.Triangle.Common.UI
                 _routines.Remove(key);
             }
 
-            _routines.Add("Translate", Translater(value, 0.5f));
+            _routines.Add("Translate", Translater(value, duration));
             StartCoroutine(_routines["Translate"]);
         }
 
@@ -108,7 +108,7 @@ namespace Oblarel.Triangle.Common.UI
                 _routines.Remove(key);
             }
 
-            _routines.Add("Resize", Resizer(value, 0.5f));
+            _routines.Add("Resize", Resizer(value, duration));
             StartCoroutine(_routines["Resize"]);
         }
 
@@ -144,7 +144,7 @@ namespace Oblarel.Triangle.Common.UI
                 _routines.Remove(key);
             }
 
-            _routines.Add("Fade", Fader(value, 0.5f));
+            _routines.Add("Fade", Fader(value, duration));
             StartCoroutine(_routines["Fade"]);
         }
 
