@@ -248,6 +248,7 @@ namespace Triangle.Tests
             Game.Do("tap TimeAttack/Options/Singleplayer");
             Game.Do("wait 70");
             Assert.Contains(Result + "Body/WatchReplay  [button]", Game.Do("show"));
+            Assert.Contains(Result + "Body/WatchReplay/Thumbnail/Content/Image  [image]", Game.Do("show"));   // the replay's thumbnail
             Tap(Result + "Footer/Quit", 3);
             Tap("Dashboard/Gift");
             var show = Tap(Popup + "Options/Affirmative", 2);

@@ -191,7 +191,9 @@ namespace Oblarel.Triangle.Gameplay
 		{
 			_state = State.Over;
 
-			// the result box's replay thumbnail, of the screen's size
+			// the result box's replay thumbnail, of the screen's size (the last game's is let go)
+			if (_thumbnail != null)
+				Destroy(_thumbnail);
 			_thumbnail = new Texture2D(Screen.width, Screen.height);
 
 			Release();

@@ -99,7 +99,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 		public void SetThumbnail (Texture2D texture)
 		{
 			var sprite = Sprite.Create (texture, new Rect (0, 0, texture.width, texture.height), new Vector2 (0.5f, 0.5f));
-			var image = transform.Find ("Window/Content/WatchReplay/Thumbnail/Content/Image").GetComponent<Image> ();
+			var image = transform.Find ("Window/Content/Body/WatchReplay/Thumbnail/Content/Image").GetComponent<Image> ();
 			image.sprite = sprite;
 		}
 		#endregion

@@ -55,7 +55,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
             // on the edge, towards the target:
             RectTransform rect = transform as RectTransform;
-            rect.anchorMin = rect.anchorMax = new Vector2(0.5f, 0.5f) + offset * (0.5f / reach);
+            rect.anchorMin = rect.anchorMax = new Vector2(0.5f, 0.5f) + (reach > 0f ? offset * (0.5f / reach) : Vector2.zero);
 
             State current = reach > 0.5f ? State.Activate : State.Deactivate;
             if (current == state) { return; }

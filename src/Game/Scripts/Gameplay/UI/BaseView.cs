@@ -70,6 +70,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			action();
 
 			_components = new Dictionary<string, Component>();
+			_components.Add("Master@CanvasGroup", GetComponent<CanvasGroup>());
 
 			indicators = new List<Indicator>();
 			lauds = new List<Laud>();

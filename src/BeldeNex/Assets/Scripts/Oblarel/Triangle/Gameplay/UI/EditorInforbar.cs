@@ -39,6 +39,8 @@ namespace Oblarel.Triangle.Gameplay.UI
             // 
             _timerBox = TimerBox.Create();
             _timerBox.transform.SetParent(transform, false);
+            _scoreboard = Scoreboard.Create();
+            _scoreboard.transform.SetParent(transform, false);
 
             // Makes sure the hitbox is always on top.
             // 

@@ -73,6 +73,8 @@ namespace Oblarel.Triangle.Gameplay.UI
             reusable = false;
 
             Reform();
+            // the score faded out when it was eliminated
+            score.CrossFadeAlpha(1f, 0f, false);
         }
 
         public void Play()

@@ -99,6 +99,8 @@ namespace Oblarel.Triangle.Gameplay.UI
             reusable = false;
 
             Reform();
+            // the label faded out when it was eliminated
+            label.CrossFadeAlpha(1f, 0f, false);
         }
 
         public void Play()
