@@ -247,6 +247,8 @@ namespace Triangle.Tests
             Game.Do("tap TimeAttack/Options/Singleplayer");
             Assert.Contains("\"stamina\":2,", PlayerPrefs.GetString("PII"));
 
+            Assert.Contains("StatusBar/Stamina/Value  \"2\"", Game.InCulture("th-TH", () => Game.Resume(Prefs())));
+
             show = Game.Resume(WithStamina(Prefs(), 4, 7200));
             Assert.Contains("StatusBar/Stamina/Value  \"5\"", show);
             Assert.Contains("StatusBar/Stamina/RecoveryTime  \"--:--\"", show);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -66,6 +67,15 @@ namespace Triangle.Tests
             Do("tap Title/Hitbox");
             Do("wait 5");
             return Do("show");
+        }
+
+        // What a run gives on a device whose language (culture) is the given one, e.g. one changed since the game saved.
+        public static string InCulture(string name, Func<string> run)
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(name);
+            try { return run(); }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // A command; the test fails if the game threw during it.

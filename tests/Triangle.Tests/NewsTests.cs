@@ -106,6 +106,7 @@ namespace Triangle.Tests
 
             var prefs = JsonNode.Parse(File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS")));
             Assert.DoesNotContain("NoticeBoard", Game.Resume(prefs.ToJsonString()));
+            Assert.DoesNotContain("NoticeBoard", Game.InCulture("th-TH", () => Game.Resume(prefs.ToJsonString())));
             prefs["Profile.LastLoginDate"] = DateTime.Today.AddDays(-1).ToString();
             Assert.Contains(Notices + "DontShowAgainToday  [toggle off]", Game.Resume(prefs.ToJsonString()));
         }
@@ -159,6 +160,8 @@ namespace Triangle.Tests
             Assert.DoesNotContain("/Caution", shown);   // no widget's mark while the gift cools down
             Assert.Equal(250, (int)Server("/" + PlayerPrefs.GetString("UniqueID") + "?token=" + PlayerPrefs.GetString("Token"))["trianglePoint"]);
             Game.Do("tap " + Box + "Options/Affirmative");
+            var prefs = File.ReadAllText(Environment.GetEnvironmentVariable("TRIANGLE_PREFS"));
+            Assert.Contains("Dashboard/Gift  [button, disabled]", Game.InCulture("th-TH", () => Game.Resume(prefs)));
 
             foreach (var minutesAgo in new[] { 9, 11 })
             {

@@ -226,7 +226,7 @@ namespace Triangle.Tests
             Assert.DoesNotContain("LuckyDraw/Free", Draw());
             Assert.True(PlayerPrefs.HasKey("LuckyDraw.Free.DateTime"));
 
-            Assert.Contains(Popup + "Header/Subject  \"Lucky Draw\"", Tap("LookAround/LuckyDraw"));
+            Assert.Contains(Popup + "Header/Subject  \"Lucky Draw\"", Game.InCulture("th-TH", () => Tap("LookAround/LuckyDraw")));
             Assert.Contains(Popup + "Header/Subject  \"Not Enough Crystals\"", Tap(Popup + "Options/Affirmative"));
             Assert.Contains(Popup + "Header/Subject  \"Get Crystals\"", Tap(Popup + "Options/Affirmative"));
             Tap(Popup + "Options/Negative");

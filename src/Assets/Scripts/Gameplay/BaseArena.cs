@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using B2Engine;
@@ -266,7 +267,7 @@ namespace Oblarel.Triangle.Gameplay
 				if (PlayerPrefs.HasKey("LuckyDraw.Free.DateTime"))
 				{
 					DateTime now = DateTime.Now;
-					DateTime stamp = Convert.ToDateTime(PlayerPrefs.GetString("LuckyDraw.Free.DateTime"));
+					DateTime stamp = Convert.ToDateTime(PlayerPrefs.GetString("LuckyDraw.Free.DateTime"), CultureInfo.InvariantCulture);
 
 					double coolDown = 10.0; // minutes
 					double elapsed = now.Subtract(stamp).TotalMinutes;
@@ -302,7 +303,7 @@ namespace Oblarel.Triangle.Gameplay
 									resultBox.Close();
 
 									LuckyDraw();
-									PlayerPrefs.SetString("LuckyDraw.Free.DateTime", DateTime.Now.ToString());
+									PlayerPrefs.SetString("LuckyDraw.Free.DateTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
 
 									break;
 								case ShowResult.Skipped:

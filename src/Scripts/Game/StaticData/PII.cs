@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using SimpleJSON;
@@ -187,7 +188,7 @@ namespace Oblarel.Triangle
                 json.Add("nickname", new JSONData(this._nickname));
                 json.Add("stamina", new JSONData(this._stamina));
                 json.Add("maxStamina", new JSONData(this._maxStamina));
-                json.Add("lastUpdateTime", new JSONData(this._lastUpdateTime.ToString()));
+                json.Add("lastUpdateTime", new JSONData(this._lastUpdateTime.ToString(CultureInfo.InvariantCulture)));
             }
 
             return json;
@@ -214,7 +215,7 @@ namespace Oblarel.Triangle
             }
             else
             {
-                this._lastUpdateTime = System.DateTime.Parse(node["lastUpdateTime"].Value);
+                this._lastUpdateTime = System.DateTime.Parse(node["lastUpdateTime"].Value, CultureInfo.InvariantCulture);
             }
 
             Validate();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using B2Engine;
@@ -186,7 +187,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			_components ["LookAround@CanvasGroup"].gameObject.SetActive (true);
 			if (PlayerPrefs.HasKey ("LuckyDraw.Free.DateTime")) {
 				var _current = System.DateTime.Now;
-				var _last = Convert.ToDateTime (PlayerPrefs.GetString ("LuckyDraw.Free.DateTime"));
+				var _last = Convert.ToDateTime (PlayerPrefs.GetString ("LuckyDraw.Free.DateTime"), CultureInfo.InvariantCulture);
 				double _cooldown = 10;
 				double _diff = _current.Subtract (_last).TotalMinutes;
 				_components ["LuckyDraw.Free@Image"].gameObject.SetActive (_diff>_cooldown);

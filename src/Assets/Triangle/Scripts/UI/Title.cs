@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using B2Engine;
@@ -114,7 +115,7 @@ namespace Oblarel.Triangle.General.UI
             LevelDb.Sync(SyncDirection.DownloadOnly);
             History.Sync(SyncDirection.DownloadOnly);
             Eliminate();
-            PlayerPrefs.SetString("EnforcedInterstitial.DateTime", DateTime.Now.ToString());
+            PlayerPrefs.SetString("EnforcedInterstitial.DateTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
             home.Return();
             AudioPlayer.Play("SFX.GameStart");
         }
@@ -329,7 +330,7 @@ namespace Oblarel.Triangle.General.UI
                 }
                 else
                 {
-                    DateTime _lastLoginDate = DateTime.Parse(PlayerPrefs.GetString("Profile.LastLoginDate"));
+                    DateTime _lastLoginDate = DateTime.Parse(PlayerPrefs.GetString("Profile.LastLoginDate"), CultureInfo.InvariantCulture);
                     _isNewDay = !(DateTime.Compare(_lastLoginDate, _currentDate) == 0);
                 }
                 if (_isNewDay)
@@ -337,7 +338,7 @@ namespace Oblarel.Triangle.General.UI
                     PlayerPrefs.SetInt("NoticeBoard.DontShowAgainToday", 0);
                     Debug.LogFormat("[PlayerPrefs] NoticeBoard.DontShowAgainToday: {0}", "0 (FALSE)");
                 }
-                PlayerPrefs.SetString("Profile.LastLoginDate", _currentDate.ToString());
+                PlayerPrefs.SetString("Profile.LastLoginDate", _currentDate.ToString(CultureInfo.InvariantCulture));
                 Debug.LogFormat("[PlayerPrefs] Profile.LastLoginDate: {0}", DateTime.Now.Date);
                 OnClicked();
             }

@@ -3,6 +3,7 @@ using Oblarel.Triangle.Common.UI;
 using Oblarel.Triangle.Net;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
@@ -111,7 +112,7 @@ namespace Oblarel.Triangle.General.UI
             if (PlayerPrefs.HasKey("PeriodicalVideo.DateTime"))
             {
                 DateTime _now = DateTime.Now;
-                DateTime _cached = Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"));
+                DateTime _cached = Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"), CultureInfo.InvariantCulture);
                 double _cachedCooldown = 10;
                 double _diffInMinutes = _now.Subtract(_cached).TotalMinutes;
 
@@ -141,7 +142,7 @@ namespace Oblarel.Triangle.General.UI
                     Bank.Deposit(Currency.TrianglePoint, 250);
                     Bank.Sync(SyncDirection.UploadOnly);
                     Bank.AddEventListener(Bank.EventType.Upload_Success, OnTransactionSucceed);
-                    PlayerPrefs.SetString("PeriodicalVideo.DateTime", DateTime.Now.ToString());
+                    PlayerPrefs.SetString("PeriodicalVideo.DateTime", DateTime.Now.ToString(CultureInfo.InvariantCulture));
                     break;
                 case ShowResult.Skipped:
                     break;

@@ -222,7 +222,7 @@ public class Home : ViewBackup {
         if (hasData)
         {
             var now = System.DateTime.Now;
-            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"));
+            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"), System.Globalization.CultureInfo.InvariantCulture);
             var cooldown = 10d;
             var minute = now.Subtract(last).TotalMinutes;
             if (minute <= cooldown)
@@ -254,7 +254,7 @@ public class Home : ViewBackup {
                 Bank.Sync(SyncDirection.UploadOnly);
                 Bank.AddEventListener(Bank.EventType.Upload_Success, OnTransactionSucceed);
 
-                PlayerPrefs.SetString("PeriodicalVideo.DateTime", System.DateTime.Now.ToString());
+                PlayerPrefs.SetString("PeriodicalVideo.DateTime", System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 break;
             case ShowResult.Skipped:
                 break;
@@ -556,7 +556,7 @@ public class Home : ViewBackup {
         if (hasData)
         {
             var now = System.DateTime.Now;
-            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("EnforcedInterstitial.DateTime"));
+            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("EnforcedInterstitial.DateTime"), System.Globalization.CultureInfo.InvariantCulture);
             var cooldown = 7d;
             var minute = now.Subtract(last).TotalMinutes;
             if (minute <= cooldown)
@@ -625,7 +625,7 @@ public class Home : ViewBackup {
         if (hasData)
         {
             var now = System.DateTime.Now;
-            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"));
+            var last = System.Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"), System.Globalization.CultureInfo.InvariantCulture);
             var cooldown = 10d;
             var minute = now.Subtract(last).TotalMinutes;
             interactable = minute >= cooldown;  
