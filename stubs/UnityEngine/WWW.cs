@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task task;
@@ -60,6 +60,7 @@ namespace UnityEngine
         public string error { get { Wait(); return err; } }
         public byte[] bytes { get { Wait(); return body; } }
         public string text { get { Wait(); return Encoding.UTF8.GetString(body).TrimStart('\uFEFF'); } }
+        public void Dispose() { }   // nothing is held open: the response is read whole
 
         // A blank texture; a PNG body gives it its size, anything else Unity's 8x8 placeholder.
         public Texture2D texture

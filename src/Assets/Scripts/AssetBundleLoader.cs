@@ -43,6 +43,8 @@ namespace AssetBundles
                     delegate (string _error)
                     {
                         Debug.Log(_error);
+                        if (_onError != null)
+                            _onError(_error);
                     }
                 )
             );
@@ -69,6 +71,8 @@ namespace AssetBundles
                     delegate (string _error)
                     {
                         Debug.Log(_error);
+                        if (_onError != null)
+                            _onError(_error);
                     }
                 )
             );

@@ -21,7 +21,10 @@ namespace Oblarel
                     _path = _path.Replace("[AssetBundle]", string.Empty);
                     string[] _token = _path.Split('/');
                     if (_token.Length != 2)
+                    {
                         Debug.LogError("Arguments length must be 2!");
+                        return;
+                    }
                     string _assetBundle = _token[0];
                     string _asset = _token[1];
 

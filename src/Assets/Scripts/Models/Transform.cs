@@ -19,19 +19,19 @@ namespace Oblarel.Triangle.Models
         public Vector3 position
         {
             get { return B2Engine.Convert.ToVector3 (_position); }
-            set { _position = value.ToString(); }
+            set { _position = value.ToString("R"); }
         }
 
         public Vector3 rotation
         {
             get { return B2Engine.Convert.ToVector3 (_rotation); }
-            set { _rotation = value.ToString(); }
+            set { _rotation = value.ToString("R"); }
         }
 
         public Vector3 scale
         {
             get { return B2Engine.Convert.ToVector3 (_scale); }
-            set { _scale = value.ToString(); }
+            set { _scale = value.ToString("R"); }
         }
         
 		#region JSON Serialization

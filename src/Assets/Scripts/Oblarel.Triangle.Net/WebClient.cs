@@ -59,7 +59,7 @@ namespace Oblarel.Triangle.Net
 		
 		
 		[SerializeField]
-		private string _subdomain = "http://game-api.example/";
+		private string _subdomain = "https://game-api.example/";
 		
 		public static string Subdomain {
 			get { return Instance._subdomain; }
@@ -160,6 +160,8 @@ namespace Oblarel.Triangle.Net
 			StartCoroutine(HttpRequest(www, (string _json)=>
 			{
 				Debug.Log(_json);
+				if (_onSuccess != null)
+					_onSuccess.Invoke(_json);
 			}, (string _error) =>
 			{
 				if (_onError != null)
@@ -622,6 +624,7 @@ namespace Oblarel.Triangle.Net
 			{
 				Debug.Log(www.error);
 			}
+			www.Dispose();
 		}
 
 		private System.Collections.IEnumerator HttpRequest(WWW www, Action<string> onSuccess, Action<string> onError)
@@ -645,6 +648,7 @@ namespace Oblarel.Triangle.Net
 					onError.Invoke(www.error);
 				}
 			}
+			www.Dispose();
 		}
 
 		private void HandleWebError(string _errorText, string _error, Action<string> _callback)

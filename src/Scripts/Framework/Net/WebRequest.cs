@@ -393,6 +393,7 @@ namespace Oblarel.Triangle.Net
                     onError();
                 }
             }
+            www.Dispose();
         }
     }
 }

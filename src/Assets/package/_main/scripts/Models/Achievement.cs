@@ -213,6 +213,10 @@ namespace Oblarel.Triangle.Models
 			{
 				_object.Add("_description", new JSONData(_description));
 			}
+			if (_mode != -1)
+			{
+				_object.Add("mode", new JSONData(_mode));
+			}
 			if (_type != -1)
 			{
 				_object.Add("_type", new JSONData(_type));
