@@ -67,6 +67,8 @@ namespace Oblarel.Triangle.General.UI
 
 		void OnDestroy ()
 		{
+			PII.RemoveEventListener(PII.EventType.Validate, OnValidate);
+			Bank.RemoveEventListener(Bank.EventType.Validate, OnValidate);
 		}
 
 		void Awake ()

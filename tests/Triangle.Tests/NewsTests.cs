@@ -108,6 +108,19 @@ namespace Triangle.Tests
             Assert.DoesNotContain("NoticeBoard", Game.Resume(prefs.ToJsonString()));
             prefs["Profile.LastLoginDate"] = DateTime.Today.AddDays(-1).ToString();
             Assert.Contains(Notices + "DontShowAgainToday  [toggle off]", Game.Resume(prefs.ToJsonString()));
+
+            // A notice feed that can't be read leaves the hub without a board.
+            Game.Start(prefs.ToJsonString());
+            Game.Do("wait 8");
+            Game.Do("tap Title/Hitbox");
+            Game.Do("wait 0.3");   // logged in; the hub asks for the notices half a second on
+            var server = Environment.GetEnvironmentVariable("TRIANGLE_SERVER");
+            Environment.SetEnvironmentVariable("TRIANGLE_SERVER", "http://127.0.0.1:1");
+            try { Game.Do("wait 5"); }
+            finally { Environment.SetEnvironmentVariable("TRIANGLE_SERVER", server); }
+            shown = Game.Do("show");
+            Assert.Contains("Titlebar/Subject  \"Game Modes\"", shown);
+            Assert.DoesNotContain("NoticeBoard", shown);
         }
 
         [Fact]

@@ -136,8 +136,8 @@ namespace Oblarel.Triangle.General.UI
             switch (_result)
             {
                 case ShowResult.Finished:
-                    ((Selectable)_widgets["RewardedVideo"]).interactable = false;
-                    _widgets["RewardedVideo"].Incaution();
+                    ((Selectable)_widgets["Gift"]).interactable = false;
+                    _widgets["Gift"].Incaution();
                     Bank.Deposit(Currency.TrianglePoint, 250);
                     Bank.Sync(SyncDirection.UploadOnly);
                     Bank.AddEventListener(Bank.EventType.Upload_Success, OnTransactionSucceed);
@@ -186,7 +186,7 @@ namespace Oblarel.Triangle.General.UI
             bool _isEnabled = PlayerPrefs.GetInt("Everyplay.Recording.Enabled") == 1;
             Transform _transform = this._widgets["Recorder"].transform.Find("Checkmark");
             _isEnabled = !_isEnabled;
-            _transform.gameObject.SetActive(!_isEnabled);
+            _transform.gameObject.SetActive(_isEnabled);
             PlayerPrefs.SetInt("Everyplay.Recording.Enabled", _isEnabled ? 1 : 0);
             Debug.LogFormat("[PlayerPrefs] Everyplay.Recording.Enabled: {0}", _isEnabled ? "1 (TRUE)" : "0 (FALSE)");
         }

@@ -103,6 +103,7 @@ public class Home : ViewBackup {
 
         _dashboard = Dashboard.Create();
 		_dashboard.transform.SetParent(transform, false);
+        _dashboard.parent = this;
 
         CreateBannerAds();
 
@@ -134,7 +135,7 @@ public class Home : ViewBackup {
             bool isRecordingEnabled = PlayerPrefs.GetInt("Everyplay.Recording.Enabled") == 1;
             var checkmark = _dashboard.Widgets["Recorder"].transform.Find("Checkmark");
             isRecordingEnabled = !isRecordingEnabled;
-            checkmark.gameObject.SetActive(!isRecordingEnabled);
+            checkmark.gameObject.SetActive(isRecordingEnabled);
             PlayerPrefs.SetInt("Everyplay.Recording.Enabled", isRecordingEnabled ? 1 : 0);
             Debug.LogFormat("[PlayerPrefs] Everyplay.Recording.Enabled: {0}", isRecordingEnabled ? "1 (TRUE)" : "0 (FALSE)");           
         });
@@ -668,7 +669,7 @@ public class Home : ViewBackup {
         bool hasNotice = false;
         using (XmlReader reader = XmlReader.Create(new StringReader(www.text)))
         {
-            if (reader.ReadToFollowing("item"))
+            if (string.IsNullOrEmpty(www.error) && www.text.Length > 0 && reader.ReadToFollowing("item"))
             {
                 hasNotice = true;
             }
