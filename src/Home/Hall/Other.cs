@@ -249,6 +249,7 @@ namespace Oblarel.Triangle.General.UI
 				_loadingBox.Eliminate();
 			}, (_e)=>{
 				_loadingBox.Eliminate();
+				DisplayTransferError();
 			});
 		}
 

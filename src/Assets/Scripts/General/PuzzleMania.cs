@@ -40,6 +40,7 @@ namespace Oblarel.Triangle.General.UI
             // Setup Interactivity
             (components["Options.Normal@Button"] as Button).interactable = LevelDb.FindAll(Gameplay.Mode.Puzzle, Gameplay.Difficulty.Normal).Exists(m => History.Find(m.Code).IsUnlocked);
             (components["Options.Advance@Button"] as Button).interactable = LevelDb.FindAll(Gameplay.Mode.Puzzle, Gameplay.Difficulty.Advance).Exists(m => History.Find(m.Code).IsUnlocked);
+            (components["Options.Expert@Button"] as Button).interactable = LevelDb.FindAll(Gameplay.Mode.Puzzle, Gameplay.Difficulty.Expert).Exists(m => History.Find(m.Code).IsUnlocked);
 
             // Bind Event(s)
             OnNormalButtonClicked += (sender, e) => AudioPlayer.Play("SFX.Click");

@@ -58,7 +58,7 @@ namespace Oblarel.Triangle.General.UI.Shared
             var place = (_components["Medal.Place@Text"] as Text);
             place.text = _value.ToString("0");
             var ordinal = (_components["Medal.Ordinal@Text"] as Text);
-            switch(_value)
+            switch(_value % 100 / 10 == 1 ? _value : _value % 10) // 11th to 13th, but 21st, 22nd, 23rd
             {
                 case 1:
                     ordinal.text = "ST";

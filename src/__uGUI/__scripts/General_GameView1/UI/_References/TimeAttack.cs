@@ -72,7 +72,8 @@ namespace Oblarel.Triangle.General.UI
     {
       string[] keys = new string[]
       {
-        "Expand"
+        "Expand",
+        "Collapse"
       };
 
       for (int i = 0, j = keys.Length; i < j; ++i)
@@ -115,6 +116,7 @@ namespace Oblarel.Triangle.General.UI
     {
       string[] keys = new string[]
       {
+        "Expand",
         "Collapse"
       };
 
@@ -177,7 +179,7 @@ namespace Oblarel.Triangle.General.UI
         _routines.Remove(key);
       }
 
-      _routines.Add("Fade", Fader(value, 0.5f));
+      _routines.Add("Fade", Fader(value, duration));
       StartCoroutine(_routines["Fade"]);
     }
 

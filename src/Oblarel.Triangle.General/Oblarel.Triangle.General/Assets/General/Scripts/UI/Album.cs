@@ -147,7 +147,7 @@ namespace Oblarel.Triangle.General.UI
 
         public void Collapse()
         {
-            string[] keys = { "Collapse" };
+            string[] keys = { "Expand", "Collapse" };
             foreach (var key in keys)
             {
                 if (!_routines.ContainsKey(key))
@@ -209,13 +209,13 @@ namespace Oblarel.Triangle.General.UI
         IEnumerator Rescaler(Vector2 value, float duration)
         {
             var rect = _components["Primary@RectTransform"] as RectTransform;
-            var from = rect.sizeDelta;
+            var from = (Vector2)rect.localScale;
             var to = value;
             var time = 0f;
             while (time <= duration)
             {
                 time += Time.deltaTime;
-                Resize(Math.EaseOutQuad(time, from, to, duration));
+                Rescale(Math.EaseOutQuad(time, from, to, duration));
                 yield return new WaitForEndOfFrame();
             }
         }
