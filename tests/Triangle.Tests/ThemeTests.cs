@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
 using Oblarel.Triangle;
 using Oblarel.Triangle.Gameplay;
 using Oblarel.Triangle.General.UI.ThemeGallery;
@@ -93,9 +95,10 @@ namespace Triangle.Tests
             Assert.Contains("CustomComponentBox[ILL000003]/Subject  \"Deep Blue\"", show);
             Assert.DoesNotContain("CustomComponentBox[DOT000002]", show);
             var banner = Program.Instance.GetComponentInChildren<GalleryOverview>().transform.Find("Banner").GetComponent<Image>();
-            var first = banner.sprite.name;
+            var first = banner.sprite;
             Game.Do("wait 3");
-            Assert.NotEqual(first, banner.sprite.name);
+            Assert.NotEqual(first.name, banner.sprite.name);
+            Assert.True(first == null);   // the banner shown before is destroyed
 
             show = Buy("ButtonDots", "DOT000002");
             Assert.Contains("\"Purchase Complete\"", show);
@@ -112,6 +115,26 @@ namespace Triangle.Tests
             Game.Do("tap MainGalleryView/Customize");
             Game.Do("wait 3");
             Assert.Contains("MainView/Content/Overview/Components/Content/CustomComponentBox[]/Subject  \"Classic Dots\"", Game.Do("show"));
+        }
+
+        // A server with no theme and a banner feed with no item: the gallery opens empty and goes back.
+        [Fact]
+        public void GalleryOpensWithNoThemeAndNoBanner()
+        {
+            Hub(false);
+            var empty = WebApplication.CreateSlimBuilder().Build();
+            empty.Urls.Add("http://127.0.0.1:0");
+            empty.MapGet("/api/themes", () => "{\"_array\":[]}");
+            empty.MapGet("/category/banners/feed", () => "<rss><channel></channel></rss>");
+            empty.StartAsync().Wait();
+            var server = Environment.GetEnvironmentVariable("TRIANGLE_SERVER");
+            Environment.SetEnvironmentVariable("TRIANGLE_SERVER", empty.Urls.First());
+            try { Assert.True(Task.Run(() => { Game.Do("tap Theme/Gallery"); Game.Do("wait 3"); }).Wait(30000), "the gallery hangs"); }
+            finally { Environment.SetEnvironmentVariable("TRIANGLE_SERVER", server); empty.StopAsync().Wait(); }
+            Assert.DoesNotContain("LoadingBox", Game.Do("show"));
+            Game.Do("tap MainGalleryView/Back");
+            Game.Do("wait 2");
+            Assert.Contains("Theme/Gallery", Game.Do("show"));
         }
 
         [Fact]

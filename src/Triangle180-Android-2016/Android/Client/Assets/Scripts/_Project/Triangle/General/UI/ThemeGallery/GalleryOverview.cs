@@ -43,6 +43,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 
 		public List<Theme> themes = null;
 		private int currentThemeIndex = 0;
+		private Sprite _bannerSprite = null;
 
 		protected override void Awake()
 		{
@@ -67,19 +68,23 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 			string _url = "https://blog.example/category/banners/feed/";
 			WWW _www = new WWW(_url);
 			yield return _www;
+			if (!string.IsNullOrEmpty(_www.error)) { yield break; }
 			UnityEngine.Debug.LogFormat("XmlReader.Create({0})", _url);
 
 			while (true)
 			{
+				var _found = false;
 				using (var reader = XmlReader.Create(new StringReader(_www.text)))
 				{
 					while (reader.ReadToFollowing("item"))
 					{
+						_found = true;
 						reader.ReadToFollowing("content:encoded");
 						Decode(reader.ReadElementContentAsString());
 						yield return new WaitForSeconds(3.0f);
 					}
 				}
+				if (!_found) { yield break; }
 			}
 		}
 
@@ -104,6 +109,9 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 					_onSuccess: (_sprite) =>
 					{
 						_rect.sizeDelta = new Vector2(_sprite.texture.width, _sprite.texture.height);
+						// The banner shown before is let go
+						if (_bannerSprite != null) { Destroy(_bannerSprite.texture); Destroy(_bannerSprite); }
+						_bannerSprite = _sprite;
 						_image.sprite = _sprite;
 						_image.gameObject.SetActive(true);
 					},
@@ -275,6 +283,8 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 			}
 
 			SelectedThemeId = themes[currentThemeIndex].Id;
+			SelectedThemeName = themes[currentThemeIndex].name;
+			SelectedThemeCost = themes[currentThemeIndex].cost;
 
 			Filter(CustomComponent.Type.None);
 		}
@@ -304,6 +314,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 					}
 
 					CreateThemeComponents(_themes.ToArray());
+					if (themes.Count == 0) { _loadingBox.Eliminate(); return; }
 					SelectedThemeId = themes[0].Id;
 					SelectedThemeName = themes[0].name;
 					SelectedThemeCost = themes[0].cost;
