@@ -59,7 +59,6 @@ namespace Triangle.Tests
             try
             {
                 Game.Start(Returning);
-                Game.MayThrow = serverVersion == null;   // the feeds' read throws while the server is down
                 Game.Do("wait 8");
                 Game.Do("tap Title/Hitbox");
                 Game.Do("wait 3");

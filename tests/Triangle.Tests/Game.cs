@@ -18,7 +18,7 @@ namespace Triangle.Tests
     {
         private static WebApplication _server;
 
-        // Set by a test that means the game to throw (e.g. a feed read while the server is down); Start clears it.
+        // Set by a test that means the game to throw; Start clears it.
         public static bool MayThrow;
 
         public static void Start(string prefs = null)

@@ -3,7 +3,9 @@ using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
+using Oblarel.Triangle.General.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -139,10 +141,13 @@ namespace Triangle.Tests
         public void BannerAdsRotateTheFeedImagesAndATapOpensTheirLink()
         {
             Hub();
+            var first = Program.Instance.GetComponentInChildren<BannerAds>().transform.Find("Content").GetComponent<Image>().sprite;
+            Assert.True(first != null);
             int opened = 0;
             for (int i = 0; i < 6; i++)
                 if (Log("tap BannerAds/Content", "wait 1").Contains("[Application.OpenURL] https://news.example/2018/01/theme-gallery/")) opened++;
             Assert.InRange(opened, 2, 4);   // 3 s of the linked banner, 3 s of the other one
+            Assert.True(first == null);   // the banner shown before is destroyed
         }
 
         [Fact]

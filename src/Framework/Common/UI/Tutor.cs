@@ -100,7 +100,7 @@ namespace Oblarel.Triangle.Common.UI
                 this._routines.Remove(routine);
             }
 
-            this._routines.Add("Fade", Fader(value, 0.5f));
+            this._routines.Add("Fade", Fader(value, duration));
             this.StartCoroutine(this._routines["Fade"]);
         }
         private IEnumerator Fader(float value, float duration)

@@ -144,7 +144,7 @@ namespace Oblarel.Triangle.Common.UI
                 _routines.Remove(key);
             }
 
-            _routines.Add("Fade", Fader(value, 0.5f));
+            _routines.Add("Fade", Fader(value, duration));
             StartCoroutine(_routines["Fade"]);
         }
 

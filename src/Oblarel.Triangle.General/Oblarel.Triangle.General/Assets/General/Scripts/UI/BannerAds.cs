@@ -27,6 +27,7 @@ namespace Oblarel.Triangle.General.UI
         {
             _components = new Dictionary<string, Component>();
             _routines = new Dictionary<string, IEnumerator>();
+            _sprites = new List<Sprite>();
             _components.Add("Root@RectTransform", gameObject.GetComponent<RectTransform>());
             _components.Add("Root@CanvasGroup", gameObject.GetComponent<CanvasGroup>());
             _components.Add("Background@Image", transform.Find<UnityEngine.UI.Image>("Background"));
@@ -57,6 +58,10 @@ namespace Oblarel.Triangle.General.UI
             var _url = string.Format("https://banners.example/category/bannerads/feed/?tag={0}", _code);
             WWW _www = new WWW(_url);
             yield return _www;
+            if (!string.IsNullOrEmpty(_www.error))
+            {
+                yield break;
+            }
             Debug.LogFormat("[BannerAds] XmlReader.Create({0})", _url);
             while (true)
             {
@@ -93,6 +98,10 @@ namespace Oblarel.Triangle.General.UI
                     var image = _components["Content@Image"] as UnityEngine.UI.Image;
                     StartCoroutine(LoadImageAsync(_src, (sprite) => {
                         rect.sizeDelta = new Vector2(sprite.texture.width, sprite.texture.height);
+                        // The banners shown before are let go
+                        _sprites.ForEach(_old => { Destroy(_old.texture); Destroy(_old); });
+                        _sprites.Clear();
+                        _sprites.Add(sprite);
                         image.sprite = sprite;
                         image.gameObject.SetActive(true);
                     }, (_error) => {
@@ -172,7 +181,7 @@ namespace Oblarel.Triangle.General.UI
                 StopCoroutine(_routines[key]);
                 _routines.Remove(key);
             }
-            _routines.Add("Translate", Translater(value, 0.5f));
+            _routines.Add("Translate", Translater(value, duration));
             StartCoroutine(_routines["Translate"]);
         }
 
@@ -208,7 +217,7 @@ namespace Oblarel.Triangle.General.UI
                 StopCoroutine(_routines[key]);
                 _routines.Remove(key);
             }
-            _routines.Add("Fade", Fader(value, 0.5f));
+            _routines.Add("Fade", Fader(value, duration));
             StartCoroutine(_routines["Fade"]);
         }
 
