@@ -50,6 +50,11 @@ namespace Oblarel.Triangle.General.UI
 
             yield return _www;
 
+            if (!string.IsNullOrEmpty(_www.error))
+            {
+                yield break;
+            }
+
             Debug.LogFormat("XmlReader.Create({0})", _url);
 
             using (XmlReader reader = XmlReader.Create(new StringReader(_www.text)))

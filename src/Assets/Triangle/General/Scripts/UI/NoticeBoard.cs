@@ -197,6 +197,7 @@ namespace Oblarel.Triangle.General.UI
 			var _url = string.Format("https://notices.example/category/notices/feed/?tag={0}", _languageCode);
 			var _www = new WWW(_url);
 			yield return _www;
+			if( !string.IsNullOrEmpty( _www.error ) ) yield break;
 			using( var reader = XmlReader.Create( new StringReader( _www.text ) ) )
 			{
 				while( reader.ReadToFollowing( "item" ) )

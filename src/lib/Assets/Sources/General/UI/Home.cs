@@ -664,6 +664,7 @@ public class Home : ViewBackup {
 		yield return www;
 
         loadingBox.Eliminate();
+        if (!string.IsNullOrEmpty(www.error)) yield break;
 
         bool hasNotice = false;
         using (XmlReader reader = XmlReader.Create(new StringReader(www.text)))
