@@ -19,16 +19,12 @@ namespace Triangle.Tests
     {
         private static WebApplication _server;
 
-        // Set by a test that means the game to throw; Start clears it.
-        public static bool MayThrow;
-
         public static void Start(string prefs = null)
         {
             var path = Path.Combine(Path.GetTempPath(), "triangle-tests", Guid.NewGuid() + ".json");
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, prefs ?? "{}");
             Environment.SetEnvironmentVariable("TRIANGLE_PREFS", path);
-            MayThrow = false;
             Player.Load();
         }
 
@@ -82,8 +78,7 @@ namespace Triangle.Tests
         public static string Do(string command)
         {
             var output = Player.Execute(command);
-            if (!MayThrow)
-                Assert.Empty(Engine.Exceptions);
+            Assert.Empty(Engine.Exceptions);
             return output;
         }
     }
