@@ -247,11 +247,12 @@ namespace Triangle.Tests
             Tap("GameMode/TimeAttack");
             Game.Do("tap TimeAttack/Options/Singleplayer");
             Game.Do("wait 70");
-            Assert.Contains(Result + "Body/WatchReplay  [button]", Game.Do("show"));
-            Assert.Contains(Result + "Body/WatchReplay/Thumbnail/Content/Image  [image]", Game.Do("show"));   // the replay's thumbnail
+            var show = Game.Do("show");
+            Assert.Contains(Result + "Body/WatchReplay  [button]", show);
+            Assert.Contains(Result + "Body/WatchReplay/Thumbnail/Content/Image  [image]", show);   // the replay's thumbnail
             Tap(Result + "Footer/Quit", 3);
             Tap("Dashboard/Gift");
-            var show = Tap(Popup + "Options/Affirmative", 2);
+            show = Tap(Popup + "Options/Affirmative", 2);
             Assert.Contains(Popup + "Header/Subject  \"Gift Received\"", show);
             Assert.Contains("StatusBar/TrianglePoint/Value  \"250\"", show);
         }
