@@ -6,10 +6,9 @@ namespace Oblarel.Triangle
 {
     public class View : MonoBehaviour, IView
     {
-        protected Dictionary<string, Component> pq;
-        protected Dictionary<string, Component> components { get { return pq; } set { pq = value; } }
-        protected Dictionary<string, Component> _components { get { return pq; } set { pq = value; } }
-        protected Dictionary<string, Component> elements { get { return pq; } set { pq = value; } }
+        protected Dictionary<string, Component> _components;
+        protected Dictionary<string, Component> components { get { return _components; } set { _components = value; } }
+        protected Dictionary<string, Component> elements { get { return _components; } set { _components = value; } }
 
         public virtual void Close()
         {

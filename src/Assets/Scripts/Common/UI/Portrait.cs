@@ -20,13 +20,13 @@ namespace Oblarel.Triangle.Common.UI
 
         void Awake()
         {
-            this.pq = new Dictionary<string, Component>();
-            this.pq.Add("Root@RectTransform", this.gameObject.GetComponent<RectTransform>());
-            this.pq.Add("Root@CanvasGroup", this.gameObject.GetComponent<CanvasGroup>());
-            this.pq.Add("Root@Button", this.gameObject.GetComponent<Button>());
-            this.pq.Add("Root@Animator", this.gameObject.GetComponent<Animator>());
+            this._components = new Dictionary<string, Component>();
+            this._components.Add("Root@RectTransform", this.gameObject.GetComponent<RectTransform>());
+            this._components.Add("Root@CanvasGroup", this.gameObject.GetComponent<CanvasGroup>());
+            this._components.Add("Root@Button", this.gameObject.GetComponent<Button>());
+            this._components.Add("Root@Animator", this.gameObject.GetComponent<Animator>());
 
-            (this.pq["Root@Button"] as Button).onClick.AddListener(() => 
+            (this._components["Root@Button"] as Button).onClick.AddListener(() => 
             {
                 if (this.OnClicked != null)
                     this.OnClicked(this, EventArgs.Empty);
@@ -52,19 +52,19 @@ namespace Oblarel.Triangle.Common.UI
         [ContextMenu("Speak")]
         public void Speak()
         {
-            var animator = this.pq["Root@Animator"] as Animator;
+            var animator = this._components["Root@Animator"] as Animator;
             animator.SetFloat("SpeechRate", 1f);
         }
         [ContextMenu("ShutUp")]
         public void ShutUp()
         {
-            var animator = this.pq["Root@Animator"] as Animator;
+            var animator = this._components["Root@Animator"] as Animator;
             animator.SetFloat("SpeechRate", 0f);
         }
         [ContextMenu("Nervous")]
         public void Nervous()
         {
-            var animator = this.pq["Root@Animator"] as Animator;
+            var animator = this._components["Root@Animator"] as Animator;
             animator.Play("Side-Idle-B", 0);
             animator.Play("Side-Stunned-A", 1);
             animator.Play("Side-Blink-A", 2);
@@ -72,7 +72,7 @@ namespace Oblarel.Triangle.Common.UI
         [ContextMenu("Rejoice")]
         public void Rejoice()
         {
-            var animator = this.pq["Root@Animator"] as Animator;
+            var animator = this._components["Root@Animator"] as Animator;
             animator.Play("Side-Idle-A", 0);
             animator.Play("Side-Laugh-A", 1);
             animator.Play("Side-Blink-A", 2);
@@ -85,7 +85,7 @@ namespace Oblarel.Triangle.Common.UI
         }
         public void Fade(float alpha, float duration)
         {
-            var canvasGroup = this.pq["Root@CanvasGroup"] as CanvasGroup;
+            var canvasGroup = this._components["Root@CanvasGroup"] as CanvasGroup;
             var from = canvasGroup.alpha;
             var to = alpha;
             Tween.Create(this.gameObject, Easing.Linear, from, to, duration).onValueChanged = (value) => 

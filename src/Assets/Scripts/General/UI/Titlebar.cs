@@ -18,27 +18,27 @@ namespace Oblarel.Triangle.General.UI
 
         public Text Subject
         {
-            get { return pq["Subject@Text"] as Text; }
+            get { return _components["Subject@Text"] as Text; }
         }
 
         private void Awake()
         {
-            pq = new Dictionary<string, Component>();
-            pq.Add("Root@RectTransform", GetComponent<RectTransform>());
-            pq.Add("Root@CanvasGroup", GetComponent<CanvasGroup>());
-            pq.Add("Background@Image", transform.Find("Background").GetComponent<Image>());
-            pq.Add("Subject@Text", transform.Find("Subject").GetComponent<Text>());
+            _components = new Dictionary<string, Component>();
+            _components.Add("Root@RectTransform", GetComponent<RectTransform>());
+            _components.Add("Root@CanvasGroup", GetComponent<CanvasGroup>());
+            _components.Add("Background@Image", transform.Find("Background").GetComponent<Image>());
+            _components.Add("Subject@Text", transform.Find("Subject").GetComponent<Text>());
         }
 
         private void Start()
         {
-            (pq["Root@RectTransform"] as RectTransform).anchoredPosition = new Vector2(0f, 120f);
+            (_components["Root@RectTransform"] as RectTransform).anchoredPosition = new Vector2(0f, 120f);
         }
 
         [ContextMenu("Show")]
         public void Show()
         {
-            var _rect = pq["Root@RectTransform"] as RectTransform;
+            var _rect = _components["Root@RectTransform"] as RectTransform;
             var _from = _rect.anchoredPosition;
             var _to = new Vector2(_from.x, -120f);
             var _tween = Tween.Create(gameObject, Easing.easeOutQuad, _from, _to, 0.5f);
@@ -52,7 +52,7 @@ namespace Oblarel.Triangle.General.UI
         [ContextMenu("Hide")]
         public void Hide()
         {
-            var _rect = pq["Root@RectTransform"] as RectTransform;
+            var _rect = _components["Root@RectTransform"] as RectTransform;
             var _from = _rect.anchoredPosition;
             var _to = new Vector2(_from.x, 120f);
             var _tween = Tween.Create(gameObject, Easing.easeOutQuad, _from, _to, 0.5f);
