@@ -143,10 +143,8 @@ namespace Oblarel.Triangle
         }
         public void FromJsonOverwrite(JSONNode node)
         {
-            JSONNode obj = node;
-            
-            _balances[Currency.TrianglePoint] = obj["trianglePoint"].AsInt;
-            _balances[Currency.Crystal] = obj["crystal"].AsInt;
+            _balances[Currency.TrianglePoint] = node["trianglePoint"].AsInt;
+            _balances[Currency.Crystal] = node["crystal"].AsInt;
         }
 
         public static void NotEnough(Currency currency)

@@ -71,7 +71,7 @@ namespace Oblarel.Triangle
             var container = canvas.transform;
 
             // Create alert from loaded prefab
-            var layout = Resources.Load("Layouts/Common/notification") as UnityEngine.Object;
+            var layout = Resources.Load("Layouts/Common/notification");
             var component = UnityEngine.Object.Instantiate(layout) as GameObject;
             component.transform.SetParent(container, false);
             component.gameObject.SetActive(true);

@@ -360,10 +360,10 @@ namespace Oblarel.Triangle
                 switch(system_language)
                 {
                     case SystemLanguage.Chinese:
-                        PlayerPrefs.SetInt(key, 1);
+                        PlayerPrefs.SetInt(key, (int)Language.Chinese);
                         break;
                     default:
-                        PlayerPrefs.SetInt(key, 0);
+                        PlayerPrefs.SetInt(key, (int)Language.English);
                         break;
                 }
             }

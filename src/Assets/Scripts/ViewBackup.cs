@@ -20,8 +20,7 @@ namespace Oblarel.Triangle
         }
         public T FindChild<T>(string _id) where T : ViewBackup
         {
-            var _child = this.FindChild(_id);
-            return _child as T;
+            return this.FindChild(_id) as T;
         }
 
         protected virtual void Awake()
