@@ -36,9 +36,9 @@ namespace AssetBundles
                     _assetBundleName, _assetName,
                     delegate (AssetBundle _assetBundle) 
                     {
-                        T[] _textures = _assetBundle.LoadAssetWithSubAssets<T>(_assetName);
+                        T[] _assets = _assetBundle.LoadAssetWithSubAssets<T>(_assetName);
                         if (_onSuccess != null)
-                            _onSuccess(_textures);
+                            _onSuccess(_assets);
                     },
                     delegate (string _error)
                     {
@@ -64,9 +64,9 @@ namespace AssetBundles
                     _assetBundleName, _assetName,
                     delegate (AssetBundle _assetBundle)
                     {
-                        T _texture = _assetBundle.LoadAsset<T>(_assetName);
+                        T _asset = _assetBundle.LoadAsset<T>(_assetName);
                         if (_onSuccess != null)
-                            _onSuccess(_texture);
+                            _onSuccess(_asset);
                     },
                     delegate (string _error)
                     {

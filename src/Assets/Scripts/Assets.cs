@@ -50,10 +50,10 @@ namespace Oblarel
                     else
                     {
                         AssetBundleLoader.Instance.Load<T>(_assetBundle, _asset,
-                            delegate (T _asset1)
+                            delegate (T _loadedAsset)
                             {
                                 if (_onSuccess != null)
-                                    _onSuccess(_asset1);
+                                    _onSuccess(_loadedAsset);
                             },
                             delegate (string _error)
                             {

@@ -425,10 +425,10 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.LogWarning(_json);
-				JsonArray<CustomComponent> json = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
+				JsonArray<CustomComponent> components = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
 				
 				if (_onSuccess != null)
-					_onSuccess.Invoke(json.ToArray());
+					_onSuccess.Invoke(components.ToArray());
 				
 			}, (string _error) => {
 				if (_onError != null)
@@ -453,10 +453,10 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.LogWarning(_json);
-				JsonArray<CustomComponent> json = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
+				JsonArray<CustomComponent> components = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
 				
 				if (_onSuccess != null)
-					_onSuccess.Invoke(json.ToArray());
+					_onSuccess.Invoke(components.ToArray());
 				
 			}, (string _error) => {
 				if (_onError != null)
