@@ -41,9 +41,7 @@ namespace Oblarel.Triangle.Models
 			arguments = new Dictionary<string, string> ();
 			foreach (KeyValuePair pair in _arguments)
 			{
-				string key = pair.key;
-				string value = pair.value;
-				arguments.Add (key, value);
+				arguments.Add (pair.key, pair.value);
 			}
 		}
 	}

@@ -356,8 +356,7 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.Log(_json);
-				JSONNode jsonNode = JSON.Parse(_json);
-				JSONArray jsonArray = jsonNode.AsArray;
+				JSONArray jsonArray = JSON.Parse(_json).AsArray;
 				UserData[] users = new UserData[jsonArray.Count];
 				for (int index = 0; index < jsonArray.Count; index++)
 				{
@@ -391,8 +390,7 @@ namespace Oblarel.Triangle.Net
 			
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
-				JSONNode jsonNode = JSON.Parse(_json);
-				JSONArray jsonArray = jsonNode.AsArray;
+				JSONArray jsonArray = JSON.Parse(_json).AsArray;
 				UserData[] users = new UserData[jsonArray.Count];
 				for (int index = 0; index < jsonArray.Count; index++)
 				{

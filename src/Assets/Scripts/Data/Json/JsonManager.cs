@@ -28,13 +28,11 @@ namespace Oblarel.Triangle.Data.Json
 			{
 				if (!this.Contains(_key))
 				{
-					string _log = string.Format("{0} is not existed in {1}!", _key, this.name);
-					Debug.LogWarning(_log);
+					Debug.LogWarning(string.Format("{0} is not existed in {1}!", _key, this.name));
 					return null;
 				}
 
-				JSONNode _object = _nodes[_key];
-				return _object;
+				return _nodes[_key];
 			}
 		}
 		#endregion
@@ -44,8 +42,7 @@ namespace Oblarel.Triangle.Data.Json
 		{
 			if (!this.Contains(_key))
 			{
-				string _log = string.Format("{0} is not existed in {1}!", _key, this.name);
-				Debug.LogWarning(_log);
+				Debug.LogWarning(string.Format("{0} is not existed in {1}!", _key, this.name));
 				return null;
 			}
 
@@ -61,8 +58,7 @@ namespace Oblarel.Triangle.Data.Json
 		{
 			if (this.Contains(_key))
 			{
-				string _log = string.Format("{0} is already existed in {1}!", _key, this.name);
-				Debug.LogWarning(_log);
+				Debug.LogWarning(string.Format("{0} is already existed in {1}!", _key, this.name));
 				return;
 			}
 
@@ -73,8 +69,7 @@ namespace Oblarel.Triangle.Data.Json
 		{
 			if (!this.Contains(_key))
 			{
-				string _log = string.Format("{0} is not existed in {1}!", _key, this.name);
-				Debug.LogWarning(_log);
+				Debug.LogWarning(string.Format("{0} is not existed in {1}!", _key, this.name));
 				return;
 			}
 
@@ -85,8 +80,7 @@ namespace Oblarel.Triangle.Data.Json
 		{
 			if (!this.Contains(_key))
 			{
-				string _log = string.Format("{0} is not existed in {1}!", _key, this.name);
-				Debug.LogWarning(_log);
+				Debug.LogWarning(string.Format("{0} is not existed in {1}!", _key, this.name));
 			}
 			else
 			{

@@ -7,8 +7,7 @@ namespace Oblarel.Triangle.Data.Json
 	{
 		public static JSONNode Read(string _text)
 		{
-			JSONNode _object = JSON.Parse(_text);
-			return _object;
+			return JSON.Parse(_text);
 		}
 	}
 }
