@@ -24,7 +24,7 @@ namespace Oblarel.Triangle.Models
         [SerializeField] public List<Score> scores;
 		public bool disabled;
 
-		#region Overload Estimation
+		#region JSON Serialization
 		public string ToJson ()
 		{
 			JSONClass json = new JSONClass ();
