@@ -356,8 +356,7 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.Log(_json);
-				JSONNode jsonNode = JSON.Parse(_json);
-				JSONArray jsonArray = jsonNode.AsArray;
+				JSONArray jsonArray = JSON.Parse(_json).AsArray;
 				UserData[] users = new UserData[jsonArray.Count];
 				for (int index = 0; index < jsonArray.Count; index++)
 				{
@@ -391,8 +390,7 @@ namespace Oblarel.Triangle.Net
 			
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
-				JSONNode jsonNode = JSON.Parse(_json);
-				JSONArray jsonArray = jsonNode.AsArray;
+				JSONArray jsonArray = JSON.Parse(_json).AsArray;
 				UserData[] users = new UserData[jsonArray.Count];
 				for (int index = 0; index < jsonArray.Count; index++)
 				{
@@ -425,10 +423,10 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.LogWarning(_json);
-				JsonArray<CustomComponent> json = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
+				JsonArray<CustomComponent> components = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
 				
 				if (_onSuccess != null)
-					_onSuccess.Invoke(json.ToArray());
+					_onSuccess.Invoke(components.ToArray());
 				
 			}, (string _error) => {
 				if (_onError != null)
@@ -453,10 +451,10 @@ namespace Oblarel.Triangle.Net
 			WWW www = new WWW(url);
 			StartCoroutine(HttpRequest(www, (string _json) => {
 				Debug.LogWarning(_json);
-				JsonArray<CustomComponent> json = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
+				JsonArray<CustomComponent> components = JsonUtility.FromJson<JsonArray<CustomComponent>>(_json);
 				
 				if (_onSuccess != null)
-					_onSuccess.Invoke(json.ToArray());
+					_onSuccess.Invoke(components.ToArray());
 				
 			}, (string _error) => {
 				if (_onError != null)
