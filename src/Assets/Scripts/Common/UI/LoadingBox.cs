@@ -29,7 +29,7 @@ namespace Oblarel.Triangle.Common.UI
 
         public static LoadingBox Create ()
         {
-            var prefab = Resources.Load("Layouts/Common/loadingBox") as UnityEngine.Object;
+            var prefab = Resources.Load("Layouts/Common/loadingBox");
             var go = Instantiate(prefab) as GameObject;
             return go.AddComponent<LoadingBox>();
         }
