@@ -97,8 +97,7 @@ namespace Oblarel.Triangle.Capture
             // Workaround : If thr target bounds smaller than screen bounds.
             if (_min.x > _max.x)
             {
-                Vector3 center = bounds.center;
-                _min.x = _max.x = center.x;
+                _min.x = _max.x = bounds.center.x;
             }
             if (_min.y > _max.y)
             {

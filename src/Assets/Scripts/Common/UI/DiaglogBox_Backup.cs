@@ -68,8 +68,7 @@ namespace Oblarel.Triangle.Common.UI
             _dialogues.ForEach((_m) => dialogues.Add(_m));
             Show();
 
-            Dialogue d = dialogues[0];
-            Overwrite(d);
+            Overwrite(dialogues[0]);
         }
 
         protected virtual void FindTransforms()
@@ -83,8 +82,7 @@ namespace Oblarel.Triangle.Common.UI
 		protected virtual void FindCanvasGroups ()
 		{
 			canvasGroups = new Dictionary<string, CanvasGroup> ();
-			CanvasGroup _cg = transform.Find<CanvasGroup> ("Mask/Primary/Content");
-			canvasGroups.Add ("Primary.Content", _cg);
+			canvasGroups.Add ("Primary.Content", transform.Find<CanvasGroup> ("Mask/Primary/Content"));
 		}
 
         void OnButtonClicked()
@@ -154,8 +152,7 @@ namespace Oblarel.Triangle.Common.UI
 			{
 				Show();
 
-				Dialogue _dialogue = dialogues [0];
-				Overwrite (_dialogue);
+				Overwrite (dialogues [0]);
 			} 
 			else
 			{

@@ -52,8 +52,7 @@ namespace Oblarel.Triangle.Common.UI
 
             Show();
 
-            var first = _dialogues[0];
-            Overwrite(first);
+            Overwrite(_dialogues[0]);
         }
 
         private void OnButtonClicked()
@@ -161,8 +160,7 @@ namespace Oblarel.Triangle.Common.UI
             {
                 Show();
 
-                var next = _dialogues[0];
-                Overwrite(next);
+                Overwrite(_dialogues[0]);
             } else
             {
                 Hide();

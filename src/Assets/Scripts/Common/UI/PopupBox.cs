@@ -24,8 +24,7 @@ namespace Oblarel.Triangle.Common.UI
             var prefab = Resources.Load("Layouts/Common/popupBox");
             var o = GameObject.Instantiate(prefab) as GameObject;
             o.name = "PopupBox";
-            var popupBox = o.AddComponent<PopupBox>();
-            return popupBox;
+            return o.AddComponent<PopupBox>();
         }
 
         public Button negative { get { return this._options["Negative"]; } }

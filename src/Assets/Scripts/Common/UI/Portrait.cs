@@ -14,8 +14,7 @@ namespace Oblarel.Triangle.Common.UI
             var prefab = Resources.Load("Layouts/Common/Portrait");
             var o = GameObject.Instantiate(prefab) as GameObject;
             o.name = "Portrait";
-            var portrait = o.AddComponent<Portrait>();
-            return portrait;
+            return o.AddComponent<Portrait>();
         }
 
         void Awake()
