@@ -234,8 +234,7 @@ namespace Oblarel.Triangle.Gameplay
 
 			iTween.MoveTo(cameraman.camera.gameObject, iTween.Hash("z", 0.0f, "time", 0.25f, "islocal", true, "easetype", iTween.EaseType.easeOutQuad));
 
-			UnityEngine.Object predefined = Resources.Load("Layouts/Gameplay/readyBox");
-			GameObject instance = Instantiate(predefined) as GameObject;
+			GameObject instance = Instantiate(Resources.Load("Layouts/Gameplay/readyBox")) as GameObject;
 			instance.name = "ReadyBox";
 
 			instance.transform.SetParent(Program.GetCanvas().transform, false);
@@ -247,8 +246,7 @@ namespace Oblarel.Triangle.Gameplay
 
 		protected void OnReadyBoxTerminated()
 		{
-			string log = string.Format("OnReadyBoxTerminated ({0})", name);
-			Debug.Log(log);
+			Debug.Log(string.Format("OnReadyBoxTerminated ({0})", name));
 
 			Begin();
 		}
@@ -517,7 +515,7 @@ namespace Oblarel.Triangle.Gameplay
 
 						string key = string.Empty;
 
-						switch ((int)Mathf.FloorToInt(RemainingTime))
+						switch (Mathf.FloorToInt(RemainingTime))
 						{
 							case 5:
 								key = "Watermark.Five";
@@ -604,8 +602,7 @@ namespace Oblarel.Triangle.Gameplay
 						break;
 
 					default:
-						string log = string.Format("Bug: Dot.Code.{0} is not available to interchange! (Impossible to happen!)", code.ToString());
-						Debug.LogError(log);
+						Debug.LogError(string.Format("Bug: Dot.Code.{0} is not available to interchange! (Impossible to happen!)", code.ToString()));
 
 						break;
 				}
@@ -715,9 +712,9 @@ namespace Oblarel.Triangle.Gameplay
 			// Show Score
 
 			Vector2 _centroid = Geometry.GetTriangleCentroid(_connection[0].transform.position, _connection[1].transform.position, _connection[2].transform.position);
-			Vector3 _point2world = cameraman.camera.WorldToViewportPoint(new Vector3(_centroid.x, _centroid.y, 0.0f));
+			Vector3 _viewportPoint = cameraman.camera.WorldToViewportPoint(new Vector3(_centroid.x, _centroid.y, 0.0f));
 
-			_view.ShowScore(_point2world + new Vector3(0.0f, 0.01f, 0.0f), _point);
+			_view.ShowScore(_viewportPoint + new Vector3(0.0f, 0.01f, 0.0f), _point);
 
 			// Any Combo?
 
@@ -725,16 +722,16 @@ namespace Oblarel.Triangle.Gameplay
 				cameraman.Shake(0.5f);
 
 			if (_point > 1000.0f)
-				_view.Belaud(_point2world - new Vector3(0.0f, 0.01f, 0.0f), "PERFECT", Mastermind.color);
+				_view.Belaud(_viewportPoint - new Vector3(0.0f, 0.01f, 0.0f), "PERFECT", Mastermind.color);
 
 			else if (_point > 750.0f)
-				_view.Belaud(_point2world - new Vector3(0.0f, 0.01f, 0.0f), "EXCELLENT", Mastermind.color);
+				_view.Belaud(_viewportPoint - new Vector3(0.0f, 0.01f, 0.0f), "EXCELLENT", Mastermind.color);
 
 			else if (_point > 500.0f)
-				_view.Belaud(_point2world - new Vector3(0.0f, 0.01f, 0.0f), "COOL", Mastermind.color);
+				_view.Belaud(_viewportPoint - new Vector3(0.0f, 0.01f, 0.0f), "COOL", Mastermind.color);
 
 			else if (_point > 250.0f)
-				_view.Belaud(_point2world - new Vector3(0.0f, 0.01f, 0.0f), "NICE", Mastermind.color);
+				_view.Belaud(_viewportPoint - new Vector3(0.0f, 0.01f, 0.0f), "NICE", Mastermind.color);
 
 			// Any Luck?
 
@@ -756,7 +753,7 @@ namespace Oblarel.Triangle.Gameplay
 
 			// Spawn Other Dot
 
-			Vector3 _boundSize = new Vector3((int)(width - 2), (int)(height - 2), 0.0f);
+			Vector3 _boundSize = new Vector3(width - 2, height - 2, 0.0f);
 			Vector3 _boundCenter = new Vector3(width, height, 0.0f) / 2;
 			Bounds _bounds = new Bounds(_boundCenter, _boundSize);
 
@@ -873,9 +870,7 @@ namespace Oblarel.Triangle.Gameplay
 			Vector3 _viewportPoint = cameraman.camera.WorldToViewportPoint(_dot.transform.position);
 			_view.ShowScore(_viewportPoint, _point);
 
-			int _index = Random.Range(1, 5);
-			string _key = string.Format("SFX.Explosion_{0}", _index.ToString("00"));
-			AudioPlayer.Play(_key);
+			AudioPlayer.Play(string.Format("SFX.Explosion_{0}", Random.Range(1, 5).ToString("00")));
 		}
 
 		private IEnumerator WaitAndSpawn(Dot.Code _code, Bounds _bounds, float _waitTime)
