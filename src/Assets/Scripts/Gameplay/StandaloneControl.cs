@@ -78,8 +78,7 @@ namespace Oblarel.Triangle.Gameplay {
 			float mouseWheelDelta = Input.mouseScrollDelta.y;
 			mouseWheelDelta *= 50.0f;
 
-			bool s = mouseWheelDelta == 0.0f;
-			if(s) {
+			if(mouseWheelDelta == 0.0f) {
 				Vector3 lo = new Vector3(lastInputPosition.x, lastInputPosition.y, -cameraman.transform.position.z);
 				Vector3 li = new Vector3(inputPosition.x, inputPosition.y, -cameraman.transform.position.z);
 				Vector3 do_ = cameraman.camera.ScreenToWorldPoint(lo);
