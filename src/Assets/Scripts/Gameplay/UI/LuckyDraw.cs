@@ -149,7 +149,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             // 
             Action pop = delegate {
 
-                Tween _twn = Tween.Create(_portrait.gameObject, Easing.Quadratic, (float)1.2, (float)1.0, 0.5f);
+                Tween _twn = Tween.Create(_portrait.gameObject, Easing.Quadratic, 1.2f, 1.0f, 0.5f);
                 _twn.onValueChanged += delegate (ValueType value) {
                     _portrait.transform.localScale = Vector3.one * (float)value;
                 };
@@ -165,7 +165,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             Action quack = delegate {
                 RectTransform _rect = components["Slot@RectTransform"] as RectTransform;
 
-                Tween _twn = Tween.Create(_rect.gameObject, Easing.Quadratic, (float)0.0, (float)1.0, 0.5f);
+                Tween _twn = Tween.Create(_rect.gameObject, Easing.Quadratic, 0.0f, 1.0f, 0.5f);
                 _twn.onValueChanged += delegate (ValueType value) {
                     _rect.transform.localScale = Vector3.one * (float)value;
                 };
@@ -211,7 +211,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             roll = delegate {
                 Image _image = components["Glow@Image"] as Image;
 
-                Tween _twn = Tween.Create(_image.gameObject, Easing.Linear, (float)0.0, (float)(-360.0), 20f);
+                Tween _twn = Tween.Create(_image.gameObject, Easing.Linear, 0.0f, -360.0f, 20f);
                 _twn.Loop = WrapMode.Loop;
 
                 _twn.onValueChanged += delegate (ValueType value) {

@@ -12,7 +12,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             Object obj = Resources.Load("Layouts/Gameplay/Infobar");
 
             GameObject gameObject = Object.Instantiate(obj) as GameObject;
-            (gameObject as Object).name = "Infobar";
+            gameObject.name = "Infobar";
 
             return gameObject.AddComponent<PuzzleInfobar>();
         }

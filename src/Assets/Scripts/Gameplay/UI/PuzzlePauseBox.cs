@@ -25,7 +25,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             Object obj = Resources.Load("Layouts/Gameplay/PuzzlePauseBox");
 
             GameObject gameObject = Object.Instantiate(obj) as GameObject;
-            (gameObject as Object).name = "PuzzlePauseBox";
+            gameObject.name = "PuzzlePauseBox";
 
             return gameObject.AddComponent<PuzzlePauseBox>();
         }

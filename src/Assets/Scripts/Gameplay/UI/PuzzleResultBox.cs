@@ -28,7 +28,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             UnityEngine.Object obj = Resources.Load("Layouts/Gameplay/PuzzleResultBox");
 
             GameObject gameObject = UnityEngine.Object.Instantiate(obj) as GameObject;
-            (gameObject as UnityEngine.Object).name = "PuzzleResultBox";
+            gameObject.name = "PuzzleResultBox";
 
             return gameObject.AddComponent<PuzzleResultBox>();
         }

@@ -15,7 +15,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             Object obj = Resources.Load("Layouts/Gameplay/Toolbar");
 
             GameObject gameObject = Object.Instantiate(obj) as GameObject;
-            (gameObject as Object).name = "Toolbar";
+            gameObject.name = "Toolbar";
 
             return gameObject.AddComponent<PuzzleToolbar>();
         }

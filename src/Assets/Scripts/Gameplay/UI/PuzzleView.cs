@@ -28,7 +28,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             Object obj = Resources.Load("Layouts/Gameplay/View");
 
             GameObject gameObject = Object.Instantiate(obj) as GameObject;
-            (gameObject as Object).name = "PuzzleView";
+            gameObject.name = "PuzzleView";
 
             return gameObject.AddComponent<PuzzleView>();
         }

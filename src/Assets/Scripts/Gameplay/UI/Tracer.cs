@@ -32,7 +32,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
             Object obj = Resources.Load("Layouts/Gameplay/tracer");
 
             GameObject gameObject = Object.Instantiate(obj) as GameObject;
-            (gameObject as Object).name = "Tracer";
+            gameObject.name = "Tracer";
 
             return gameObject.AddComponent<Tracer>();
         }
