@@ -69,7 +69,6 @@ namespace Oblarel.Triangle.Gameplay.UI
 			}
 			set
 			{
-				bool boolean = true;
 				Hitbox.interactable = value;
 				bool interactable = this.interactable;
 				if(!interactable)
@@ -77,7 +76,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 					Icon.CrossFadeAlpha(0.5f, 0.25f, false);
 					Wheel.CrossFadeAlpha(0.5f, 0.25f, false);
 				}
-				else if(interactable == boolean)
+				else if(interactable)
 				{
 					Icon.CrossFadeAlpha(1f, 0.25f, false);
 					Wheel.CrossFadeAlpha(1f, 0.25f, false);

@@ -14,9 +14,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             GameObject _object = UnityEngine.Object.Instantiate(_src) as GameObject;
             _object.name = "Infobar";
 
-            EditorInforbar _instance = _object.AddComponent<EditorInforbar>();
-            
-            return _instance;
+            return _object.AddComponent<EditorInforbar>();
         }
 
         /// ---------------------------------------------------------------

@@ -14,9 +14,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             GameObject _object = UnityEngine.Object.Instantiate(_src) as GameObject;
             _object.name = "EditorView";
 
-            EditorView _instance = _object.AddComponent<EditorView>();
-
-            return _instance;
+            return _object.AddComponent<EditorView>();
         }
 
         /// ---------------------------------------------------------------

@@ -26,9 +26,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             GameObject _object = UnityEngine.Object.Instantiate(_src) as GameObject;
             _object.name = "LuckyDraw";
 
-            LuckyDraw _instance = _object.AddComponent<LuckyDraw>();
-
-            return _instance;
+            return _object.AddComponent<LuckyDraw>();
         }
 
         /// ---------------------------------------------------------------

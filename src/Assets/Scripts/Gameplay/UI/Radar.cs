@@ -48,8 +48,7 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
         public void Trace(Dot _target) {
 
-            Tracer temp = CreateTracer(_target);
-            tracers.Add(temp);
+            tracers.Add(CreateTracer(_target));
 
             Refresh();
         }
@@ -122,14 +121,14 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
         public void Refresh() {
 
-            bool to_be_enough = true, result = false;
+            bool result = false;
 
             // check whether any tracer is active..
             result = tracers.Exists(t => t.state == Tracer.State.Activate);
 
             // draw..
             if (result == false ) { Hide(); }
-            else if (result == to_be_enough) { Show(); }
+            else if (result) { Show(); }
         }
 
         public void Reform() {

@@ -12,8 +12,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 		static public Scoreboard Create () {
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/scoreboard");
 			var obj = Instantiate (prefab) as GameObject;
-			var component = obj.AddComponent<Scoreboard> ();
-			return component;
+			return obj.AddComponent<Scoreboard> ();
 		}
 
 		#region Private Fields

@@ -10,8 +10,7 @@ namespace Oblarel.Triangle.Gameplay.UI
             UnityEngine.Object prefab = Resources.Load("Layouts/Gameplay/Infobar");
 			GameObject obj = Instantiate (prefab) as GameObject;
 			obj.name = "Infobar";
-			var infobar = obj.AddComponent<TimeInfobar> ();
-			return infobar;
+			return obj.AddComponent<TimeInfobar> ();
 		}
 
 		#region Private Fields

@@ -10,8 +10,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/TimePauseBox");
 			var obj = Instantiate (prefab) as GameObject;
 			obj.name = "TimePauseBox";
-			var box = obj.AddComponent<TimePauseBox> ();
-			return box;
+			return obj.AddComponent<TimePauseBox> ();
 		}
 
         #region Properties

@@ -10,8 +10,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/TimeResultBox");
 			var obj = Instantiate (prefab) as GameObject;
 			obj.name = "TimeResultBox";
-			var box = obj.AddComponent<TimeResultBox> ();
-			return box;
+			return obj.AddComponent<TimeResultBox> ();
 		}
 
 	}

@@ -13,8 +13,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/Toolbar");
 			var obj = Instantiate (prefab) as GameObject;
 			obj.name = "Toolbar";
-			var toolbar = obj.AddComponent<TimeToolbar> ();
-			return toolbar;
+			return obj.AddComponent<TimeToolbar> ();
 		}
 		#endregion
 

@@ -12,8 +12,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/View");
 			var obj = Instantiate (prefab) as GameObject;
 			obj.name = "TimeView";
-			var view = obj.AddComponent<TimeView> ();
-			return view;
+			return obj.AddComponent<TimeView> ();
 		}
 		#endregion
 

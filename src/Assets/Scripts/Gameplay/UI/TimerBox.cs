@@ -9,8 +9,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 		static public new TimerBox Create () {
 			UnityEngine.Object prefab = Resources.Load ("Layouts/Gameplay/timerBox");
 			var obj = Instantiate (prefab) as GameObject;
-			var box = obj.AddComponent<TimerBox> ();
-			return box;
+			return obj.AddComponent<TimerBox> ();
 		}
 
 		#region Properties
