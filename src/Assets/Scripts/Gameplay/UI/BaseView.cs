@@ -59,13 +59,13 @@ namespace Oblarel.Triangle.Gameplay.UI
 
 			};
 			action += ()=>{
-				var indicators___ = new GameObject();
-				indicators___.transform.SetParent(this.transform, false);
-				var indicators__ = indicators___.AddComponent<RectTransform>();
-				indicators__.name = string.Format("Indicators ({0})", indicators__.GetHashCode());
-				indicators__.SetAnchor(B2Engine.Anchor.FULL);
-				indicators__.SetMargin(0f, 0f, 0f, 0f);
-				this.transforms.Add("Indicators", indicators__);
+				var indicatorsObject = new GameObject();
+				indicatorsObject.transform.SetParent(this.transform, false);
+				var indicatorsRect = indicatorsObject.AddComponent<RectTransform>();
+				indicatorsRect.name = string.Format("Indicators ({0})", indicatorsRect.GetHashCode());
+				indicatorsRect.SetAnchor(B2Engine.Anchor.FULL);
+				indicatorsRect.SetMargin(0f, 0f, 0f, 0f);
+				this.transforms.Add("Indicators", indicatorsRect);
 			};
 			action();
 

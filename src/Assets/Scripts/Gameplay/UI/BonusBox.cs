@@ -20,10 +20,10 @@ namespace Oblarel.Triangle.Gameplay.UI
 
 		void FindTriangle()
 		{
-			var i = transform.Find<Image>("Triangle");
-			i.material = ResourceManager.Instance.GetOrInsert<Material>("UI.BonusBox.Triangle@Material", Instantiate(Resources.Load("Materials/Sprites-Default")));
-			i.material.renderQueue = RenderQueue.Get("UI.BonusBox");
-			triangle = i;
+			var image = transform.Find<Image>("Triangle");
+			image.material = ResourceManager.Instance.GetOrInsert<Material>("UI.BonusBox.Triangle@Material", Instantiate(Resources.Load("Materials/Sprites-Default")));
+			image.material.renderQueue = RenderQueue.Get("UI.BonusBox");
+			triangle = image;
 		}
 
 		public override void Initialize ()
@@ -53,13 +53,13 @@ namespace Oblarel.Triangle.Gameplay.UI
 		public void SetTimer(float _value)
 		{
 			var rt = triangle.rectTransform;
-			var i = rt.anchoredPosition;
-			i.y = _value * 1920f;
-			var v = i - rt.anchoredPosition;
-			var vv = v * 5f;
-			rt.anchoredPosition += vv * Time.deltaTime;
-			var rr = v.y * 10f;
-			rt.Rotate(Vector3.forward, rr * Time.deltaTime);
+			var target = rt.anchoredPosition;
+			target.y = _value * 1920f;
+			var offset = target - rt.anchoredPosition;
+			var velocity = offset * 5f;
+			rt.anchoredPosition += velocity * Time.deltaTime;
+			var angularVelocity = offset.y * 10f;
+			rt.Rotate(Vector3.forward, angularVelocity * Time.deltaTime);
 			fragment.transform.position = rt.position;
 		}
 

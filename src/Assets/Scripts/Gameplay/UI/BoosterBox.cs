@@ -196,7 +196,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 		// 重玩后部分更改Layout的执行
 		public override void Reform()
 		{
-			System.Action _ref = (()=>{
+			System.Action _reformIcon = (()=>{
 				string key;
 				ImageData _graphicData;
 				switch(this.type)
@@ -216,7 +216,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 					break;
 				}
 			});
-			_ref();
+			_reformIcon();
 
 			base.Reform();
 		}

@@ -160,7 +160,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 
             // Pop up effect
             // 
-            Action quack = delegate {
+            Action popSlot = delegate {
                 RectTransform _rect = components["Slot@RectTransform"] as RectTransform;
 
                 Tween _twn = Tween.Create(_rect.gameObject, Easing.Quadratic, 0.0f, 1.0f, 0.5f);
@@ -168,7 +168,7 @@ namespace Oblarel.Triangle.Gameplay.UI
                     _rect.transform.localScale = Vector3.one * (float)value;
                 };
             };
-            quack();
+            popSlot();
             yield return new WaitForSeconds(0.25f);
 
             // Whirlwind effect

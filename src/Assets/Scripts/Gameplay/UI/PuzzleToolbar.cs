@@ -32,11 +32,11 @@ namespace Oblarel.Triangle.Gameplay.UI {
             };
             RectTransform parent = _components["Boxes@RectTransform"].transform as RectTransform;
             for (int i = 0; i < boosters.Length; i++) {
-                BoosterBox cardBox = BoosterBox.Create();
-                cardBox.transform.SetParent(parent, false);
-                cardBox.name = string.Format("BoosterBox [{0}]", boosters[i]);
-                cardBox.type = boosters[i];
-                _boxes.Add(cardBox);
+                BoosterBox box = BoosterBox.Create();
+                box.transform.SetParent(parent, false);
+                box.name = string.Format("BoosterBox [{0}]", boosters[i]);
+                box.type = boosters[i];
+                _boxes.Add(box);
             }
         }
     }

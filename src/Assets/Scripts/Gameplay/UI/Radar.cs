@@ -55,24 +55,24 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
         public void UnTrace(Dot _target) {
 
-            Tracer temp = tracers.Find(_t => _t.target == _target);
-            tracers.Remove(temp);
+            Tracer tracer = tracers.Find(_t => _t.target == _target);
+            tracers.Remove(tracer);
 
-            temp.Close();
+            tracer.Close();
 
             Refresh();
         }
 
         private Tracer CreateTracer(Dot _target) {
 
-            Tracer temp = Tracer.Create();
-            temp.transform.SetParent(transform, false);
+            Tracer tracer = Tracer.Create();
+            tracer.transform.SetParent(transform, false);
 
             // following:
-            temp.superior = this;
-            temp.target = _target;
+            tracer.superior = this;
+            tracer.target = _target;
 
-            return temp;
+            return tracer;
         }
 
         public void Show() {
