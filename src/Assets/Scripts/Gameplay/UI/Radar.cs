@@ -48,32 +48,31 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
         public void Trace(Dot _target) {
 
-            Tracer temp = CreateTracer(_target);
-            tracers.Add(temp);
+            tracers.Add(CreateTracer(_target));
 
             Refresh();
         }
 
         public void UnTrace(Dot _target) {
 
-            Tracer temp = tracers.Find(_t => _t.target == _target);
-            tracers.Remove(temp);
+            Tracer tracer = tracers.Find(_t => _t.target == _target);
+            tracers.Remove(tracer);
 
-            temp.Close();
+            tracer.Close();
 
             Refresh();
         }
 
         private Tracer CreateTracer(Dot _target) {
 
-            Tracer temp = Tracer.Create();
-            temp.transform.SetParent(transform, false);
+            Tracer tracer = Tracer.Create();
+            tracer.transform.SetParent(transform, false);
 
             // following:
-            temp.superior = this;
-            temp.target = _target;
+            tracer.superior = this;
+            tracer.target = _target;
 
-            return temp;
+            return tracer;
         }
 
         public void Show() {
@@ -122,14 +121,14 @@ namespace Oblarel.Triangle.Gameplay.UI {
 
         public void Refresh() {
 
-            bool to_be_enough = true, result = false;
+            bool result = false;
 
             // check whether any tracer is active..
             result = tracers.Exists(t => t.state == Tracer.State.Activate);
 
             // draw..
             if (result == false ) { Hide(); }
-            else if (result == to_be_enough) { Show(); }
+            else if (result) { Show(); }
         }
 
         public void Reform() {
