@@ -113,13 +113,13 @@ namespace Oblarel.Triangle.General.UI
             {
                 DateTime _now = DateTime.Now;
                 DateTime _cached = Convert.ToDateTime(PlayerPrefs.GetString("PeriodicalVideo.DateTime"), CultureInfo.InvariantCulture);
-                double _cachedCooldown = 10;
+                double _cooldown = 10;
                 double _diffInMinutes = _now.Subtract(_cached).TotalMinutes;
 
                 // No widget violation allowed!
-                if (_diffInMinutes <= _cachedCooldown)
+                if (_diffInMinutes <= _cooldown)
                 {
-                    Debug.LogFormat("No Periodical Video. Cooldown left: {0} min(s)", _cachedCooldown - _diffInMinutes);
+                    Debug.LogFormat("No Periodical Video. Cooldown left: {0} min(s)", _cooldown - _diffInMinutes);
 
                     return;
                 }
@@ -137,7 +137,7 @@ namespace Oblarel.Triangle.General.UI
             switch (_result)
             {
                 case ShowResult.Finished:
-                    ((Selectable)_widgets["Gift"]).interactable = false;
+                    _widgets["Gift"].interactable = false;
                     _widgets["Gift"].Incaution();
                     Bank.Deposit(Currency.TrianglePoint, 250);
                     Bank.Sync(SyncDirection.UploadOnly);
@@ -178,8 +178,8 @@ namespace Oblarel.Triangle.General.UI
                 // Nothing to do.
             });
             _popupBox.SetSubject(Localization.Get("Connection.Error.Subject"));
-            string _alphaMessage = string.Format(Localization.Get("Connection.Error.Message"), _error);
-            _popupBox.SetMessage(_alphaMessage);
+            string _message = string.Format(Localization.Get("Connection.Error.Message"), _error);
+            _popupBox.SetMessage(_message);
         }
 
         void OnRecorderClicked()

@@ -282,8 +282,8 @@ public class Home : ViewBackup {
 
     void CreateBannerAds()
     {
-        var component = Resources.Load("Layouts/General/bannerAds");
-        var gameObject = Instantiate(component) as GameObject;
+        var prefab = Resources.Load("Layouts/General/bannerAds");
+        var gameObject = Instantiate(prefab) as GameObject;
         gameObject.name = string.Format("BannerAds ({0})",
             gameObject.GetHashCode());
         gameObject.transform.SetParent(transform, false);
@@ -388,7 +388,7 @@ public class Home : ViewBackup {
                 (view as Title).Initialize();
 			break;
             case Subsite.TimeAttack:
-                PlayerPrefs.SetInt("Gameplay.Mode", 0);
+                PlayerPrefs.SetInt("Gameplay.Mode", (int)Gameplay.Mode.Time);
                 view = TimeAttack.Create();
                 view.transform.SetParent(transform, false);
                 (view as TimeAttack).OnSingleplayerButtonClicked += (sender, e) =>
@@ -410,23 +410,23 @@ public class Home : ViewBackup {
                 };
             break;
             case Subsite.PuzzleMania:
-                PlayerPrefs.SetInt("Gameplay.Mode", 1);
+                PlayerPrefs.SetInt("Gameplay.Mode", (int)Gameplay.Mode.Puzzle);
                 view = PuzzleMania.Create();
                 view.transform.SetParent(transform, false);
                 (view as PuzzleMania).OnNormalButtonClicked += (sender, e) => {
                     (sender as PuzzleMania).Close();
-                    PlayerPrefs.SetInt("Gameplay.Difficulty", 0);
+                    PlayerPrefs.SetInt("Gameplay.Difficulty", (int)Gameplay.Difficulty.Normal);
                     Redirect(Subsite.PuzzleMania_LevelSelection);
                 };
                 (view as PuzzleMania).OnAdvanceButtonClicked += (sender, e) => {
                     (sender as PuzzleMania).Close();
-                    PlayerPrefs.SetInt("Gameplay.Difficulty", 1);
+                    PlayerPrefs.SetInt("Gameplay.Difficulty", (int)Gameplay.Difficulty.Advance);
                     Redirect(Subsite.PuzzleMania_LevelSelection);
                 };
                 (view as PuzzleMania).OnExpertButtonClicked += (sender, e) =>
                 {
                     (sender as PuzzleMania).Close();
-                    PlayerPrefs.SetInt("Gameplay.Difficulty", 2);
+                    PlayerPrefs.SetInt("Gameplay.Difficulty", (int)Gameplay.Difficulty.Expert);
                     Redirect(Subsite.PuzzleMania_LevelSelection);
                 };
                 (view as PuzzleMania).OnBackButtonClicked += (sender, e) => {
@@ -677,8 +677,8 @@ public class Home : ViewBackup {
 
         if (hasNotice)
         {
-            var component = Resources.Load("Layouts/General/noticeBoard");
-            var gameObject = Instantiate(component) as GameObject;
+            var prefab = Resources.Load("Layouts/General/noticeBoard");
+            var gameObject = Instantiate(prefab) as GameObject;
             gameObject.name = string.Format("NoticeBoard ({0})", gameObject.GetHashCode());
             gameObject.transform.SetParent(transform, false);
             var noticeBoard = gameObject.AddComponent<NoticeBoard>();

@@ -83,24 +83,24 @@ namespace Oblarel.Triangle.General.UI
         private void FindButtons()
         {
             this.buttons = new Dictionary<string, Button>();
-            Button index1 = this.transform.Find<Button>("Hitbox");
-            index1.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClicked));
-            this.buttons.Add("Hitbox", index1);
-            Button index2 = this.transform.Find<Button>("ClearToken");
-            index2.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnClearTokenClicked));
-            this.buttons.Add("ClearToken", index2);
-            Button index3 = this.transform.Find<Button>("Transfer");
-            index3.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnTransferClicked));
-            this.buttons.Add("Transfer", index3);
-            Button index4 = this.transform.Find<Button>("Version");
-            index4.onClick.AddListener(new UnityEngine.Events.UnityAction(this.OnVersionClicked));
-            this.buttons.Add("Version", index4);
+            Button hitboxButton = this.transform.Find<Button>("Hitbox");
+            hitboxButton.onClick.AddListener(this.OnClicked);
+            this.buttons.Add("Hitbox", hitboxButton);
+            Button clearTokenButton = this.transform.Find<Button>("ClearToken");
+            clearTokenButton.onClick.AddListener(this.OnClearTokenClicked);
+            this.buttons.Add("ClearToken", clearTokenButton);
+            Button transferButton = this.transform.Find<Button>("Transfer");
+            transferButton.onClick.AddListener(this.OnTransferClicked);
+            this.buttons.Add("Transfer", transferButton);
+            Button versionButton = this.transform.Find<Button>("Version");
+            versionButton.onClick.AddListener(this.OnVersionClicked);
+            this.buttons.Add("Version", versionButton);
         }
 
         private void OnClicked()
         {
-            string format = string.Format("OnClicked ({0})", (object)this.name);
-            Debug.Log((object)format);
+            string message = string.Format("OnClicked ({0})", this.name);
+            Debug.Log(message);
             if (!isLatestVersion)
             {
                 StartCoroutine(VerifyVersion());
@@ -211,9 +211,9 @@ namespace Oblarel.Triangle.General.UI
             if (this._numOfClicks < 10)
                 return;
             var _prefab = Resources.Load("Layouts/Common/easterEgg_01");
-            var _response = home.AddChild<PopupBox>("EasterEgg", _prefab);
-            _response.type = PopupBox.Type.Confirm;
-            _response.Initialize();
+            var _popupBox = home.AddChild<PopupBox>("EasterEgg", _prefab);
+            _popupBox.type = PopupBox.Type.Confirm;
+            _popupBox.Initialize();
         }
 
         private void DataTransfer()
