@@ -50,8 +50,7 @@ namespace Oblarel.Triangle.General.UI
 			// 設定語言旗標，並保存至檔案。
 			Debug.LogFormat("[LanguageSelection] {0}", _language);
 			PlayerPrefs.SetInt("IsFirstPlay", 0);
-			int _flag = (int)_language;
-			Preferences.Instance.language = _flag;
+			Preferences.Instance.language = (int)_language;
 			Preferences.Instance.Save();
 			// Abort當前進度，並回到首頁。
 			this.program.Restart();

@@ -35,7 +35,7 @@ namespace Oblarel.Triangle.General.UI
 		public static LevelBox Create()
 		{
 			// 載入並產生作為複製樣本的物件。
-			UnityEngine.Object _original = Resources.Load("Layouts/General/LevelBox") as UnityEngine.Object;
+			UnityEngine.Object _original = Resources.Load("Layouts/General/LevelBox");
 			GameObject _object = UnityEngine.Object.Instantiate(_original) as GameObject;
 			// 設定物件名稱；然後附加元件至物件。
 			_object.name = "LevelBox";

@@ -40,7 +40,7 @@ namespace Oblarel.Triangle.General.UI
 		public static LevelSelection Create()
 		{
 			// 載入並產生作為複製樣本的物件。
-			UnityEngine.Object _original = Resources.Load("Layouts/General/LevelSelection") as UnityEngine.Object;
+			UnityEngine.Object _original = Resources.Load("Layouts/General/LevelSelection");
 			GameObject _object = UnityEngine.Object.Instantiate(_original) as GameObject;
 			// 設定物件名稱；然後附加元件至物件。
 			_object.name = "LevelSelection";

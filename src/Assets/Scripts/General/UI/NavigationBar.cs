@@ -80,7 +80,7 @@ namespace Oblarel.Triangle.General.UI
 			// 參考模板以產生新按鈕；將按鈕設置於內容中。
 			Transform _parent = this.scrollRect.content;
 			Transform _original = _parent.Find("Template");
-			GameObject _object = GameObject.Instantiate(_original.gameObject) as GameObject;
+			GameObject _object = GameObject.Instantiate(_original.gameObject);
 			_object.transform.SetParent(_parent, false);
 			// 設定按鈕物件名稱和容器索引；再解除隱藏狀態。
 			int _index = this.buttons.Count;

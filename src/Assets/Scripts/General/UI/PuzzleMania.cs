@@ -178,13 +178,13 @@ namespace Oblarel.Triangle.General.UI
         public void Fade(float value, float duration)
         {
             // Clean Coroutine(s)
-            string[] purify = new string[] { "Fade" };
-            foreach (string route in purify)
+            string[] keys = new string[] { "Fade" };
+            foreach (string key in keys)
             {
-                if (_routines.ContainsKey(route))
+                if (_routines.ContainsKey(key))
                 {
-                    StopCoroutine(_routines[route]);
-                    _routines.Remove(route);
+                    StopCoroutine(_routines[key]);
+                    _routines.Remove(key);
                 }
             }
 

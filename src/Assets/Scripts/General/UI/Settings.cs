@@ -385,8 +385,7 @@ namespace Oblarel.Triangle.General.UI
             SetSFX(Preferences.Instance.sfxEnabled);
             SetBGM(Preferences.Instance.bgmEnabled);
             language.value = Preferences.Instance.language;
-            var _ratio = Preferences.Instance.dotSizeRatio - 0.5f;
-            dotSizeRatioSlider.normalizedValue = _ratio;
+            dotSizeRatioSlider.normalizedValue = Preferences.Instance.dotSizeRatio - 0.5f;
             var ratio = Preferences.Instance.dotSizeRatio * 100;
             dotSizeCurrentRatio.text = string.Format("{0}%", ratio.ToString("0"));
             isModified = false;

@@ -325,11 +325,10 @@ namespace Oblarel.Triangle.General.UI
 
 		public bool IsReachLevelLimit(Trait.Type type)
 		{
-			int _prestige = Preferences.Instance.prestige;
-			int _level = 20;
-			_level += Preferences.Instance.prestige * 5;
+			int _levelLimit = 20;
+			_levelLimit += Preferences.Instance.prestige * 5;
 
-			return Preferences.Instance.GetTraitLevel(type) >= _level;
+			return Preferences.Instance.GetTraitLevel(type) >= _levelLimit;
 		}
 
 		public bool IsReadyToPrestige()
@@ -474,9 +473,7 @@ namespace Oblarel.Triangle.General.UI
 		public int GetCost(Trait.Type type)
 		{
 			int _level = Preferences.Instance.GetTraitLevel(type);
-			int _return = Mathf.FloorToInt((_level + 1) * Mathf.Pow(1.35f, _level + 1));
-
-			return _return;
+			return Mathf.FloorToInt((_level + 1) * Mathf.Pow(1.35f, _level + 1));
 		}
 
 		public void Show()

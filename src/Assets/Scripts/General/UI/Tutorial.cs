@@ -50,11 +50,11 @@ namespace Oblarel.Triangle.General.UI
 			});
 			buttons.Add("Back", _button);
 			// Lesson Buttons
-			Transform _template = transforms["Content"] as Transform;
-			int _count = _template.childCount;
+			Transform _content = transforms["Content"];
+			int _count = _content.childCount;
 			for (int i=0; i<_count; i++)
 			{
-				Transform _child = _template.GetChild(i);
+				Transform _child = _content.GetChild(i);
 				_button = _child.GetComponent<Button>();
 				if(_button == null) continue;
 				int _index = i;
