@@ -54,7 +54,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
     {
       base.Awake();
       this._components = new Dictionary<string, Component>();
-      this._components.Add("Root@CanvasGroup", (Component) this.gameObject.GetComponent<CanvasGroup>());
+      this._components.Add("Root@CanvasGroup", this.gameObject.GetComponent<CanvasGroup>());
       this._routines = new Dictionary<string, IEnumerator>();
       this.background = this.transform.Find<Image>("Background");
       this.FindLayoutGroups();
@@ -73,25 +73,25 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 
     public void AddThemeSet(string _id, string _name)
     {
-      Debug.LogFormat("Theme: {0} - ID: {1}", (object) _name, (object) _id);
+      Debug.LogFormat("Theme: {0} - ID: {1}", _name, _id);
     }
 
     private void FindLayoutGroups()
     {
       this.layoutGroups = new Dictionary<string, LayoutGroup>();
       GridLayoutGroup component = this.transform.Find<GridLayoutGroup>("Content");
-      this.layoutGroups.Add("Content", (LayoutGroup) component);
+      this.layoutGroups.Add("Content", component);
     }
 
     private void FindButtons()
     {
       this.buttons = new Dictionary<string, Button>();
-      Button component1 = this.transform.Find<Button>("Back");
-      component1.onClick.AddListener(new UnityAction(this.OnBackClicked));
-      this.buttons.Add("Back", component1);
-      Button component2 = this.transform.Find<Button>("Customize");
-      component2.onClick.AddListener(new UnityAction(this.OnCustomizeClicked));
-      this.buttons.Add("Customize", component2);
+      Button backButton = this.transform.Find<Button>("Back");
+      backButton.onClick.AddListener(this.OnBackClicked);
+      this.buttons.Add("Back", backButton);
+      Button customizeButton = this.transform.Find<Button>("Customize");
+      customizeButton.onClick.AddListener(this.OnCustomizeClicked);
+      this.buttons.Add("Customize", customizeButton);
     }
 
     private void OnBuyClicked()
@@ -180,7 +180,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 
     private void OnBackClicked()
     {
-      Debug.Log((object) "[Gallery] OnBackClicked");
+      Debug.Log("[Gallery] OnBackClicked");
       switch (this.phase)
       {
         case Phase.Overview:
@@ -195,7 +195,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 
     private void OnCustomizeClicked()
     {
-      Debug.Log((object) "[Gallery] OnCustomizeClicked");
+      Debug.Log("[Gallery] OnCustomizeClicked");
       PlayerPrefs.SetString("AutoRedirect", "Customize");
       this.Eliminate();
     }
@@ -214,43 +214,41 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
     private void SetupLayoutGroups()
     {
       Canvas canvas = Program.GetCanvas(RenderMode.ScreenSpaceCamera);
-      Vector2 vector2 = new Vector2(canvas.pixelRect.width, canvas.pixelRect.height) / canvas.scaleFactor;
-      float x = vector2.x;
-      float height = 1920f;
-      (this.layoutGroups["Content"] as GridLayoutGroup).cellSize = new Vector2(x, height);
+      Vector2 area = new Vector2(canvas.pixelRect.width, canvas.pixelRect.height) / canvas.scaleFactor;
+      (this.layoutGroups["Content"] as GridLayoutGroup).cellSize = new Vector2(area.x, 1920f);
     }
 
     private void CreateOverview()
     {
-      Transform transform = this.layoutGroups["Content"].transform;
+      Transform content = this.layoutGroups["Content"].transform;
       GalleryOverview child = this.AddChild<GalleryOverview>(Resources.Load("Layouts/General/ThemeGallery/themeOverview"));
-      child.transform.SetParent(transform, false);
+      child.transform.SetParent(content, false);
       child.Initialize();
       this.overview = child;
     }
 
     private void CreateThemeInventory()
     {
-      Transform transform = this.layoutGroups["Content"].transform;
+      Transform content = this.layoutGroups["Content"].transform;
       ThemeInventory child = this.AddChild<ThemeInventory>(Resources.Load("Layouts/General/ThemeGallery/themeInventory"));
-      child.transform.SetParent(transform, false);
+      child.transform.SetParent(content, false);
       child.Initialize();
       this.themeInventory = child;
     }
 
     public void Show()
     {
-      string[] strArray = new string[2]
+      string[] keys = new string[2]
       {
         "Reveal",
         "Conceal"
       };
-      foreach (string index in strArray)
+      foreach (string key in keys)
       {
-        if (this._routines.ContainsKey(index))
+        if (this._routines.ContainsKey(key))
         {
-          this.StopCoroutine(this._routines[index]);
-          this._routines.Remove(index);
+          this.StopCoroutine(this._routines[key]);
+          this._routines.Remove(key);
         }
       }
       this._routines.Add("Reveal", this.Revealer());
@@ -276,17 +274,17 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
 
     public void Hide()
     {
-      string[] strArray = new string[2]
+      string[] keys = new string[2]
       {
         "Reveal",
         "Conceal"
       };
-      foreach (string index in strArray)
+      foreach (string key in keys)
       {
-        if (this._routines.ContainsKey(index))
+        if (this._routines.ContainsKey(key))
         {
-          this.StopCoroutine(this._routines[index]);
-          this._routines.Remove(index);
+          this.StopCoroutine(this._routines[key]);
+          this._routines.Remove(key);
         }
       }
       this._routines.Add("Conceal", this.Concealer());

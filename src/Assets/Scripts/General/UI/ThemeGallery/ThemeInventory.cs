@@ -64,8 +64,8 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
     private void FindLayoutGroups()
     {
       this.layoutGroups = new Dictionary<string, LayoutGroup>();
-      GridLayoutGroup component = ((Component) this.scrollRects["Catalog"].content).GetComponent<GridLayoutGroup>();
-      this.layoutGroups.Add("Catalog.Content", (LayoutGroup) component);
+      GridLayoutGroup component = this.scrollRects["Catalog"].content.GetComponent<GridLayoutGroup>();
+      this.layoutGroups.Add("Catalog.Content", component);
     }
 
     private void FindButtons()
@@ -90,7 +90,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
     {
       iTween.StopByName(this.gameObject, "Alpha");
       yield return null;
-      iTween.ValueTo(this.gameObject, iTween.Hash((object) "name", (object) "Alpha", (object) "from", (object) this.canvasGroup.alpha, (object) "to", (object) 1f, (object) "time", (object) 0.5f, (object) "easetype", (object) iTween.EaseType.linear, (object) "onupdate", (object) "OnFade"));
+      iTween.ValueTo(this.gameObject, iTween.Hash("name", "Alpha", "from", this.canvasGroup.alpha, "to", 1f, "time", 0.5f, "easetype", iTween.EaseType.linear, "onupdate", "OnFade"));
       yield return new WaitForSeconds(0.5f);
       this.canvasGroup.blocksRaycasts = true;
       this.canvasGroup.interactable = true;
@@ -109,7 +109,7 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
       this.canvasGroup.interactable = false;
       iTween.StopByName(this.gameObject, "Alpha");
       yield return null;
-      iTween.ValueTo(this.gameObject, iTween.Hash((object) "name", (object) "Alpha", (object) "from", (object) this.canvasGroup.alpha, (object) "to", (object) 0.0f, (object) "time", (object) 0.5f, (object) "easetype", (object) iTween.EaseType.linear, (object) "onupdate", (object) "OnFade"));
+      iTween.ValueTo(this.gameObject, iTween.Hash("name", "Alpha", "from", this.canvasGroup.alpha, "to", 0.0f, "time", 0.5f, "easetype", iTween.EaseType.linear, "onupdate", "OnFade"));
     }
 
     private void OnFade(float _value)
@@ -123,12 +123,12 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
       int count = this.customComponentBoxes.Count;
       for (int index = 0; index < count; ++index)
         this.customComponentBoxes[index].Recycle();
-      Transform transform = ((Component) this.layoutGroups["Catalog.Content"]).transform;
-      CustomComponentBox customComponentBox = this.customComponentBoxes.Find((Predicate<CustomComponentBox>) (_c => _c.reusable));
-      if ((UnityEngine.Object) customComponentBox == (UnityEngine.Object) null)
+      Transform content = this.layoutGroups["Catalog.Content"].transform;
+      CustomComponentBox customComponentBox = this.customComponentBoxes.Find(_c => _c.reusable);
+      if (customComponentBox == null)
       {
         CustomComponentBox _box = this.CreateCustomComponentBox(_component);
-        _box.transform.SetParent(transform, false);
+        _box.transform.SetParent(content, false);
         this.customComponentBoxes.Add(_box);
       }
       else
@@ -141,10 +141,10 @@ namespace Oblarel.Triangle.General.UI.ThemeGallery
     private CustomComponentBox CreateCustomComponentBox(CustomComponent _model)
     {
       CustomComponent.Type type = (CustomComponent.Type) _model.type;
-      GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Layouts/General/Shared/customComponentBox")) as GameObject;
-      gameObject.name = string.Format("CustomPartBox[{0}] ({1})", (object) type.ToString(), (object) gameObject.GetHashCode());
-      gameObject.transform.SetParent(this.transform, false);
-      CustomComponentBox _box = gameObject.AddComponent<CustomComponentBox>();
+      GameObject _gameObject = UnityEngine.Object.Instantiate(Resources.Load("Layouts/General/Shared/customComponentBox")) as GameObject;
+      _gameObject.name = string.Format("CustomPartBox[{0}] ({1})", type.ToString(), _gameObject.GetHashCode());
+      _gameObject.transform.SetParent(this.transform, false);
+      CustomComponentBox _box = _gameObject.AddComponent<CustomComponentBox>();
       _box.parent = this;
       _box.Initialize();
       _box.Overwrite(_model);
