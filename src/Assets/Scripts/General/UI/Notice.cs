@@ -89,7 +89,7 @@ namespace Oblarel.Triangle.General.UI
 				{
 					// 參考模板以產生新按鈕；將按鈕設置於內容中。
 					_original = _origin.Find("Image (Template)");
-					_object = GameObject.Instantiate(_original.gameObject) as GameObject;
+					_object = GameObject.Instantiate(_original.gameObject);
 					_object.transform.SetParent(_origin, false);
 					// 抓到圖片。
 					string _url = _imageNode.GetAttributeValue("src", string.Empty);

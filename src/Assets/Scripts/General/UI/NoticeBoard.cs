@@ -226,7 +226,7 @@ namespace Oblarel.Triangle.General.UI
 		private void Insert(string _html) {
 			var _content = (_components["Secondary@ScrollRect"] as ScrollRect).content;
 			var _clone = _content.Find("Notice (Template)");
-			var _gameObject = (GameObject)UnityEngine.Object.Instantiate(_clone.gameObject);
+			var _gameObject = UnityEngine.Object.Instantiate(_clone.gameObject);
 			_gameObject.name = string.Format("Notice[{0}]", _notices.Count);
 			_gameObject.SetActive(true);
 			_gameObject.transform.SetParent(_content, false);
