@@ -16,9 +16,9 @@ namespace Oblarel.Triangle.General.UI
             rank.text = string.Format("{0}.", _rank.ToString("0"));
         }
 
-        public void SetUsername(string value)
+        public void SetUsername(string _username)
         {
-            username.text = string.IsNullOrEmpty(value) ? string.Empty : value;
+            username.text = string.IsNullOrEmpty(_username) ? string.Empty : _username;
         }
 
         public void SetValue(int _value)

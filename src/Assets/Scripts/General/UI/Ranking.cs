@@ -60,10 +60,10 @@ namespace Oblarel.Triangle.General.UI
             });
             buttons.Add("Event", button);
 
-            foreach (Button declare in buttons.Values)
+            foreach (Button item in buttons.Values)
             {
-                string code = string.Format("Home.{0}", declare.name);
-                (declare.targetGraphic as Text).text = Localization.Get(code);
+                string code = string.Format("Home.{0}", item.name);
+                (item.targetGraphic as Text).text = Localization.Get(code);
             }
         }
 

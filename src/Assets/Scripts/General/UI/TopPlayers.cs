@@ -139,13 +139,13 @@ namespace Oblarel.Triangle.General.UI
         {
             period = _period;
 
-            Color32 c1 = new Color32(128, 128, 128, 255);
-            Color32 c2 = new Color32(255, 128, 0, 255);
+            Color32 colorNormal = new Color32(128, 128, 128, 255);
+            Color32 colorEnabled = new Color32(255, 128, 0, 255);
 
-            ((buttons["All"] as TextualButton).text).color = (_period == Period.All) ? c2 : c1;
+            ((buttons["All"] as TextualButton).text).color = (_period == Period.All) ? colorEnabled : colorNormal;
 
-            ((buttons["Weekly"] as TextualButton).text).color = (_period == Period.Weekly) ? c2 : c1;
-            ((buttons["Daily"] as TextualButton).text).color = (_period == Period.Daily) ? c2 : c1;
+            ((buttons["Weekly"] as TextualButton).text).color = (_period == Period.Weekly) ? colorEnabled : colorNormal;
+            ((buttons["Daily"] as TextualButton).text).color = (_period == Period.Daily) ? colorEnabled : colorNormal;
         }
 
 
