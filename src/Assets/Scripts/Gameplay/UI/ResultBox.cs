@@ -188,7 +188,7 @@ namespace Oblarel.Triangle.Gameplay.UI
 			if (PlayerPrefs.HasKey ("LuckyDraw.Free.DateTime")) {
 				var _current = System.DateTime.Now;
 				var _last = Convert.ToDateTime (PlayerPrefs.GetString ("LuckyDraw.Free.DateTime"), CultureInfo.InvariantCulture);
-				double _cooldown = LuckyDraw.FREE_GACHA_COOLDOWN;
+				double _cooldown = 10;
 				double _diff = _current.Subtract (_last).TotalMinutes;
 				_components ["LuckyDraw.Free@Image"].gameObject.SetActive (_diff>_cooldown);
 			}
